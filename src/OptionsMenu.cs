@@ -5,7 +5,6 @@ using UnityEngine;
 using Pigeon;
 using Mewlist.MassiveClouds;
 using UnityEngine.UI;
-using UnityEngine.Rendering.Universal;
 
 /// <summary>
 /// Controls UI that pops up when pausing, as well as options to store

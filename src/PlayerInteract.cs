@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pigeon;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using System;
 using TMPro;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions;
 
 [CreateAssetMenu(fileName = "ProceduralObject", menuName = "Procedural Object")]
 public class ProceduralObject : ScriptableObject

@@ -1,0 +1,6 @@
+// Stand-in for UnityEngine.Canvas: a marker; a root Canvas lays its RectTransform out on the screen
+// (see RectTransform). Leaves out render modes, sorting and rendering.
+namespace UnityEngine;
+
+[RequireComponent(typeof(RectTransform))]
+public sealed class Canvas : Behaviour { }

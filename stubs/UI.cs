@@ -1,0 +1,54 @@
+// Stand-in for Unity's UI package (UnityEngine.UI): Graphic with its colour, Image and Slider.
+// Nothing is drawn. Leaves out raycasting, layout, navigation, transitions, sprites, materials
+// and Slider's fill/handle parts and direction.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI;
+
+[RequireComponent(typeof(RectTransform))]
+public abstract class Graphic : MonoBehaviour
+{
+    public Color color = Color.white;
+
+    public RectTransform rectTransform => transform as RectTransform;
+}
+
+public abstract class MaskableGraphic : Graphic
+{
+}
+
+public class Image : MaskableGraphic
+{
+}
+
+/// <summary>A value between minValue and maxValue (whole numbers if wholeNumbers).</summary>
+public class Slider : MonoBehaviour
+{
+    [Serializable]
+    public class SliderEvent : UnityEvent<float>
+    {
+    }
+
+    float m_MinValue, m_MaxValue = 1f, m_Value;
+    bool m_WholeNumbers;
+    public SliderEvent onValueChanged = new();
+
+    public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
+    public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
+    public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
+
+    /// <summary>Setting clamps (and rounds if wholeNumbers) and calls onValueChanged if the value changed.</summary>
+    public float value { get => m_Value; set => Set(value, true); }
+
+    public void SetValueWithoutNotify(float input) => Set(input, false);
+
+    void Set(float input, bool notify)
+    {
+        float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+        if (m_WholeNumbers) v = MathF.Round(v);
+        if (v == m_Value) return;
+        m_Value = v;
+        if (notify) onValueChanged.Invoke(v);
+    }
+}
