@@ -7,7 +7,7 @@ using UnityEngine;
 public class PlayerMovement : MonoBehaviour
 {
     public float walkSpeed = 6f, sprintSpeed = 10f, acceleration = 60f, airAcceleration = 10f, jumpForce = 5f;
-    public float groundCheckDistance = 1.1f;
+    public float groundCheckDistance = 1.5f;
 
     public Rigidbody Rigidbody { get; private set; }
     public bool Grounded { get; private set; }
