@@ -37,7 +37,10 @@ public static class Scene
 
         FloatingWorldOrigin origin = New("Floating World Origin", null).AddComponent<FloatingWorldOrigin>();
         GameObject sky = New("Sky", origin.transform);
-        sky.AddComponent<AtmosPad>().sun = New("Sun", sky.transform).transform;
+        Transform sun = New("Sun", sky.transform).transform;
+        // Where the sky draws the sun: opposite the light's forward.
+        New("Sun Disc", sun).transform.localPosition = Vector3.back * 100f;
+        sky.AddComponent<AtmosPad>().sun = sun;
         origin.pauseMenu = PauseMenu(origin.transform, sky.AddComponent<MassiveCloudsPhysicsCloud>());
         Islands(prefabs);
         Instantiate(partSpawner, origin.transform).transform.localPosition = new Vector3(0f, 12f, 6f);

@@ -16,6 +16,9 @@ public class Extractable : MonoBehaviour
 
     void Awake() => rigidbody = GetComponent<Rigidbody>();
 
+    /// <summary>The body takes the mass ProceduralIslands set, which a rope on it pulls against.</summary>
+    void Start() => rigidbody.mass = mass;
+
     public void AddForce(float force)
     {
         accumulatedForce += force;
@@ -23,7 +26,6 @@ public class Extractable : MonoBehaviour
         {
             transform.SetParent(FloatingWorldOrigin.origin, true);
             rigidbody.isKinematic = false;
-            rigidbody.mass = mass;
             enabled = false;
             ProceduralIslands.cleanupList.Add(gameObject);
         }

@@ -111,7 +111,7 @@ public class GrapplingHook : MonoBehaviour, IRope
             {
                 attachedRigidbodyInterpolateMode = attachedRigidbody.interpolation;
                 attachedRigidbody.interpolation = RigidbodyInterpolation.Interpolate;
-                attachedVolatileRigidbody = attachedRigidbody.GetComponent<IVolatileRigidbody>();
+                attachedVolatileRigidbody = hit.collider.GetComponent<IVolatileRigidbody>();
                 if (attachedVolatileRigidbody != null)
                 {
                     attachedVolatileRigidbody.OnRigidbodyChanged += OnAttachedRigidbodyChanged;

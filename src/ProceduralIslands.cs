@@ -106,6 +106,7 @@ public class ProceduralIslands : MonoBehaviour
     public static float RandomHeight => Random.Range(minHeight, maxHeight);
 
     public static List<GameObject> cleanupList = new List<GameObject>();
+    private bool cleaningUp;
     public int maxObjectDistanceFromPlayer;
     public int minObjectHeight;
 
@@ -302,6 +303,11 @@ public class ProceduralIslands : MonoBehaviour
                     }
                     activeChunks.RemoveAt(i);
                     i--;
+                    // One run at a time: a second would index past the entries the first removes.
+                    if (!cleaningUp)
+                    {
+                        StartCoroutine(CleanupObjects());
+                    }
                 }
             }
         }
@@ -762,6 +768,7 @@ public class ProceduralIslands : MonoBehaviour
     /// </summary>
     public IEnumerator CleanupObjects()
     {
+        cleaningUp = true;
         for (int i = cleanupList.Count - 1; i >= 0; i--)
         {
             GameObject gameObject = cleanupList[i];
@@ -774,6 +781,7 @@ public class ProceduralIslands : MonoBehaviour
 
             yield return null;
         }
+        cleaningUp = false;
     }
 
     /// <summary>

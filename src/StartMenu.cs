@@ -291,6 +291,7 @@ public class StartMenu : MonoBehaviour
         inputManager.controls.Enable();
 
         FloatingWorldOrigin.players[0].parent.gameObject.SetActive(true);
+        OptionsMenu.AssignControlValues(0);
 
         Destroy(camera.gameObject);
     }
@@ -440,7 +441,7 @@ public class StartMenu : MonoBehaviour
             }
         }
 
-        Camera camera = player.GetComponentInChildren<Camera>();
+        Camera camera = player.GetComponentInChildren<Camera>(true);
 
         // Viewport layout by join order: first player top, second bottom, and with three players
         // both take the left playerWidthDivider share and the third takes the full-height right

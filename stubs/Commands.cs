@@ -153,6 +153,7 @@ public static class Commands
     {
         GameObject target = name == null ? null : Find(name, true) ?? Find(name, false);
         if (name != null && target == null) return Error($"no object named '{name}'");
+        if (name == null) Console.WriteLine($"Screen {Screen.width} x {Screen.height} {Screen.fullScreenMode}");
         foreach (GameObject root in target != null ? [target] : Roots.Where(g => g.activeSelf)) Print(root, 0);
         return true;
     }
@@ -165,7 +166,7 @@ public static class Commands
     {
         string line = new string(' ', depth * 2) + gameObject.name + " " + F(gameObject.transform.position) + (gameObject.activeInHierarchy ? "" : " inactive");
         if (gameObject.TryGetComponent(out Camera camera)) line += " camera rect " + Numbers(camera.rect.x, camera.rect.y, camera.rect.width, camera.rect.height);
-        if (gameObject.TryGetComponent(out LineRenderer lineRenderer)) line += $" line [{string.Join(" ", Enumerable.Range(0, lineRenderer.positionCount).Select(i => F(lineRenderer.GetPosition(i))))}]";
+        if (gameObject.TryGetComponent(out LineRenderer lineRenderer) && lineRenderer.enabled) line += $" line [{string.Join(" ", Enumerable.Range(0, lineRenderer.positionCount).Select(i => F(lineRenderer.GetPosition(i))))}]";
         if (gameObject.TryGetComponent(out Graphic graphic)) line += " colour " + Numbers(graphic.color.r, graphic.color.g, graphic.color.b, graphic.color.a);
         if (gameObject.TryGetComponent(out TMP_Text text)) line += $" text \"{text.text}\"";
         if (gameObject.TryGetComponent(out Slider slider)) line += " value " + F(slider.value);

@@ -16,7 +16,7 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider?.transform;
+        public Transform transform => rigidbody ? rigidbody.transform : collider?.transform;
         public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 

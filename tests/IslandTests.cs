@@ -1,0 +1,51 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class IslandTests
+{
+    static readonly string[] Play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120", "look Floating World Origin" };
+
+    static string[] Then(params string[] commands) => [.. Play, .. commands];
+
+    [Fact]
+    public void ChunksStreamAroundThePlayer()
+    {
+        string[] looks = Host.Run(Then("hold Keyboard/a", "hold Keyboard/s", "wait 60", "look Floating World Origin")).Split("Floating World Origin (");
+        // The starting island and its rocks, trees and bushes come from its fixed seed.
+        Assert.Contains("  Island (0, 0) (Top) (0.00, 0.00, 0.00)\n    Rock (11.70, 1.30, 4.81)", looks[1]);
+        Assert.Contains("    Tree 2(Clone) (-8.99, -0.14, -17.19)", looks[1]);
+        Assert.Contains("    Bush 2(Clone) (7.75, 1.41, -9.76)", looks[1]);
+        // From chunk (0, 0) to (-1, -1): the row and column beyond load, those behind unload.
+        foreach (string chunk in new[] { "(-1, -1)", "(0, 0)", "(1, 1)", "(1, -1)", "(-1, 1)" })
+        {
+            Assert.Contains("Island " + chunk, looks[1]);
+        }
+        Assert.DoesNotContain("Island (-2, ", looks[1]);
+        foreach (string chunk in new[] { "(-1, -1)", "(0, 0)", "(-2, -2)", "(-2, 0)", "(0, -2)" })
+        {
+            Assert.Contains("Island " + chunk, looks[2]);
+        }
+        foreach (string chunk in new[] { "(1, 1)", "(1, 0)", "(1, -1)", "(0, 1)", "(-1, 1)" })
+        {
+            Assert.DoesNotContain("Island " + chunk, looks[2]);
+        }
+    }
+
+    [Fact]
+    public void LooseObjectsBelowTheFloorAreCleanedUpAsChunksChange()
+    {
+        // Carries the hull off the island's edge into chunk (-1, -1), falls to death and drops it,
+        // respawns and walks back into chunk (0, 0).
+        string output = Host.Run(Then("hold Keyboard/w", "wait 20", "release Keyboard/w", "move Mouse/delta 0 -250",
+            "press Mouse/leftButton", "hold Keyboard/leftShift", "hold Keyboard/a", "wait 50", "release Keyboard/a",
+            "hold Keyboard/s", "wait 50", "release Keyboard/s", "hold Keyboard/a", "wait 660", "release Keyboard/a",
+            "look Airship", "click Respawn At Start", "wait 30", "look Airship", "hold Keyboard/d", "hold Keyboard/w",
+            "wait 30", "look Airship", "look Floating World Origin"));
+        Assert.Matches(@"Airship \(\S+ -4\d\d\.\d\d, \S+\)\n  Hull", output);
+        // It stays until the player's chunk changes.
+        Assert.Single(Regex.Matches(output, "error: no object named 'Airship'"));
+        // A chunk seen before is shown again where it was, not rolled anew.
+        string chunk = Regex.Match(output, @"Island \(1, 1\).*").Value;
+        Assert.Equal(2, Regex.Matches(output, Regex.Escape(chunk)).Count);
+    }
+}

@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class PauseMenuTests
+{
+    static readonly string[] play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120" };
+
+    [Fact]
+    public void RaisedLookSensitivityTurnsThePlayerFurtherAfterResume()
+    {
+        string output = Host.Run([.. play, "move Mouse/delta 100 0", "look Camera", "press Keyboard/escape", "wait 40",
+            "move Mouse/delta 100 100", "look Camera", "look Pause Canvas",
+            "set Look Sensitivity 1 40", "click Resume", "wait 40", "move Mouse/delta 100 0", "look Camera"]);
+        // The camera's x and z: 4 degrees at first, none while paused, then 20 more.
+        string[] turns = Regex.Matches(output, @"Camera \((\S+) \S+ (\S+)\)").Select(m => m.Groups[1].Value + m.Groups[2].Value).ToArray();
+        Assert.Equal(new[] { "-0.10,-1.50", "-0.10,-1.50", "-0.61,-1.37" }, turns);
+        Assert.Contains("Pause Menu (960.00, 540.00, 0.00)", output);
+        // The cursor is shown and follows the mouse at the player's cursor sensitivity.
+        Assert.Contains("Cursor (995.00, 575.00, 0.00) colour (0.00, 0.00, 0.09, 0.86)", output);
+    }
+
+    [Fact]
+    public void SettingsReachTheGame()
+    {
+        string output = Host.Run([.. play, "press Keyboard/escape", "set Inner Color 1 1 0 0", "click Player 2", "wait 180",
+            "hover Rope Simulation Quality", "set Rope Simulation Quality 50", "set Time Of Day 0",
+            "set Resolution Width 2", "set Screen Mode 3", "set Resolution Height 2", "look",
+            "click Resume", "wait 40", "look Crosshair", "press Keyboard/escape", "click Quit", "look Crosshair"]);
+        Assert.Contains("Screen 2560 x 1440 Windowed", output);
+        Assert.Contains("Player Settings 1 (3840.00, 720.00, 0.00)", output);
+        Assert.Contains("Player Settings 2 (1280.00, 720.00, 0.00)", output);
+        Assert.Contains("text \"Rope Simulation Quality", output);
+        // Half the segments: the 8 m rope is rebuilt with 1 m between points.
+        Assert.Contains("line [(0.00, -2.00, 0.00) (0.00, -3.00, 0.00) (0.00, -4.00, 0.00)", output);
+        // Hour 6: the sun is on the horizon.
+        Assert.Contains("Sun Disc (100.00, 0.00, 0.00)", output);
+        // Applied on close; nothing is printed after Quit.
+        Assert.Single(Regex.Matches(output, @"Crosshair Inner .* colour \(1.00, 0.00, 0.00, 1.00\)"));
+    }
+
+    [Fact]
+    public void DoesNotOpenWhileSomeoneIsDead()
+    {
+        string output = Host.Run([.. play, "hold Keyboard/a", "wait 200", "release Keyboard/a", "wait 800",
+            "press Keyboard/escape", "wait 40", "look Player Body", "look Pause Canvas"]);
+        Assert.Contains("You fell", output);
+        Assert.Contains("Pause Canvas (960.00, 540.00, 0.00) inactive", output);
+    }
+}

@@ -1,0 +1,53 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class RebindTests
+{
+    static readonly string[] play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120", "press Keyboard/escape" };
+
+    /// <summary>Runs single player with the pause menu open, then the commands; returns the output and each looked Player Body's y and z.</summary>
+    static (string output, float[] y, float[] z) Run(params string[] commands)
+    {
+        string output = Host.Run(play.Concat(commands).ToArray());
+        Match[] bodies = Regex.Matches(output, @"^Player Body \(\S+, (\S+), (\S+)\)", RegexOptions.Multiline).ToArray();
+        return (output, bodies.Select(m => float.Parse(m.Groups[1].Value)).ToArray(), bodies.Select(m => float.Parse(m.Groups[2].Value)).ToArray());
+    }
+
+    [Fact]
+    public void RebindingJumpShowsTheNewKeyAndJumpAnswersItAlone()
+    {
+        var (output, y, _) = Run("look Rebind Jump Text", "click Rebind Jump", "press Keyboard/k", "look Rebind Jump Text",
+            "press Keyboard/escape", "wait 30", "look Player Body", "press Keyboard/space", "wait 5", "look Player Body",
+            "press Keyboard/k", "wait 5", "look Player Body");
+        Assert.Contains("text \"Space\"", output);
+        Assert.Contains("text \"K\"", output);
+        Assert.Equal(y[0], y[1]);
+        Assert.True(y[2] > y[0] + 0.2f);
+    }
+
+    [Fact]
+    public void EscapeCancelsTheRebindLeavingTheMenuOpenAndTheButtonIgnoringClicks()
+    {
+        // Escape is also the Menu action: cancelling must not close the menu. The cancelled
+        // button hands null and stays ignoring events, so the second click starts no rebind.
+        var (output, y, _) = Run("click Rebind Jump", "press Keyboard/escape", "look Crosshair",
+            "click Rebind Jump", "press Keyboard/k", "look Rebind Jump Text",
+            "press Keyboard/escape", "wait 30", "look Player Body", "press Keyboard/space", "wait 5", "look Player Body");
+        Assert.Contains("Crosshair (960.00, 540.00, 0.00) inactive", output);
+        Assert.Contains("text \"Space\"", output);
+        Assert.True(y[1] > y[0] + 0.2f);
+    }
+
+    [Fact]
+    public void RebindingMovementRebindsItsUpPart()
+    {
+        var (output, _, z) = Run("look Rebind Movement Text", "click Rebind Movement", "press Keyboard/k", "look Rebind Movement Text",
+            "press Keyboard/escape", "wait 30", "hold Keyboard/w", "wait 20", "release Keyboard/w", "look Player Body",
+            "hold Keyboard/k", "wait 20", "release Keyboard/k", "look Player Body");
+        Assert.Contains("text \"W\"", output);
+        Assert.Contains("text \"K\"", output);
+        Assert.Equal(0f, z[0]);
+        Assert.True(z[1] > 1f);
+    }
+}
