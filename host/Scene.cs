@@ -45,7 +45,7 @@ public static class Scene
         Islands(prefabs);
         Instantiate(partSpawner, origin.transform).transform.localPosition = new Vector3(0f, 12f, 6f);
         RideableRope rope = New("Rideable Rope", origin.transform).AddComponent<RideableRope>();
-        rope.transform.localPosition = new Vector3(0f, -2f, 0f);
+        rope.transform.localPosition = new Vector3(-19f, 0f, 0f);
         rope.length = 8f;
         rope.rope = new VertletRope { lineRenderer = New("Rope Line", rope.transform).AddComponent<LineRenderer>() };
         BoxCollider ropeCollider = rope.gameObject.AddComponent<BoxCollider>();
@@ -114,9 +114,9 @@ public static class Scene
         return label;
     }
 
-    static T Button<T>(string name, Transform parent, Vector2 position, UnityAction onClick) where T : Button
+    static T Button<T>(string name, Transform parent, Vector2 position, UnityAction onClick, Vector2? anchor = null) where T : Button
     {
-        T button = UI<T>(name, parent, position, new Vector2(600f, 120f));
+        T button = UI<T>(name, parent, position, new Vector2(600f, 120f), anchor);
         button.graphic = button.gameObject.AddComponent<Image>();
         button.hoverColor = new Color(0.8f, 0.9f, 1f);
         button.clickColor = new Color(0.5f, 0.7f, 1f);
@@ -357,6 +357,8 @@ public static class Scene
         interact.rotationArrows.gameObject.SetActive(false);
         interact.horizontalArrow = Box("Horizontal Arrow", interact.rotationArrows, Vector3.zero, new Vector3(2f, 0.1f, 0.1f)).GetComponent<Renderer>();
         interact.verticalArrow = Box("Vertical Arrow", interact.rotationArrows, Vector3.zero, new Vector3(0.1f, 2f, 0.1f)).GetComponent<Renderer>();
+        // The arrows are drawn only: rays and bodies pass through them.
+        Array.ForEach(interact.rotationArrows.GetComponentsInChildren<Collider>(true), collider => collider.enabled = false);
         interact.previewMaterialClear = new Material(placeholder) { name = "Preview" };
         interact.outlineMaskMaterial = new Material(placeholder) { name = "Outline Mask" };
         interact.outlineFillMaterial = new Material(placeholder) { name = "Outline Fill" };
@@ -407,7 +409,9 @@ public static class Scene
         interact.cursor = Cursor("Cursor", cursorCanvas.transform, center).gameObject.AddComponent<UICursor>();
         cursorCanvas.gameObject.SetActive(false);
 
-        RectTransform deathScreen = Rect("Death Screen", canvas.transform, Vector2.zero, new Vector2(3840f, 2160f));
+        // Its bottom edge sits at PlayerDeath's anchoredPosition (0, ScreenBottom): the bottom of the player's share.
+        RectTransform deathScreen = Rect("Death Screen", canvas.transform, Vector2.zero, new Vector2(3840f, 1080f), new Vector2(0.5f, 0f));
+        deathScreen.pivot = new Vector2(0.5f, 0f);
         Text("Death Text", deathScreen, new Vector2(0f, 300f), "You fell");
         death.respawnStationButton = Button<Button>("Respawn At Station", deathScreen, new Vector2(0f, 0f), death.RespawnAtRespawnStation).gameObject;
         Button<Button>("Respawn At Start", deathScreen, new Vector2(0f, -150f), death.RespawnAtStart);
@@ -464,7 +468,7 @@ public static class Scene
         menu.playerSelectText = new TextMeshProUGUI[3];
         for (int i = 0; i < 3; i++)
         {
-            OutlineThicknessButton slot = Button<OutlineThicknessButton>("Player Select " + (i + 1), select, new Vector2(-1200f + 1200f * i, 0f), null);
+            OutlineThicknessButton slot = Button<OutlineThicknessButton>("Player Select " + (i + 1), select, new Vector2(720f + 1200f * i, 1080f), null, Vector2.zero);
             slot.outline = UI<RectOutline>("Player Select Outline " + (i + 1), slot.transform, Vector2.zero, new Vector2(600f, 120f));
             slot.hoverThickness = 6f;
             slot.clickThickness = 12f;
@@ -488,7 +492,8 @@ public static class Scene
     static void Pair(StartMenu menu, bool threePlayers)
     {
         menu.SetMenuIndex(1);
-        (threePlayers ? menu.threePlayersButton : menu.twoPlayersButton).SetActive(true);
+        menu.twoPlayersButton.SetActive(!threePlayers);
+        menu.threePlayersButton.SetActive(threePlayers);
         menu.StartCameraTransformCoroutine(2);
         menu.BeginPairingPlayers(threePlayers);
     }

@@ -140,8 +140,13 @@ public class StartMenu : MonoBehaviour
                         // stop receiving input.
                         inputManager.controls?.Dispose();
                     }
-                    Destroy(FloatingWorldOrigin.players[i].gameObject);
+                    if (FloatingWorldOrigin.players[i] != FloatingWorldOrigin.origin)
+                    {
+                        Destroy(FloatingWorldOrigin.players[i].gameObject);
+                    }
                 }
+                while (InputUser.all.Count > 0) InputUser.all[0].UnpairDevicesAndRemoveUser();
+                pairingPlayers = false;
                 FloatingWorldOrigin.players.Clear();
                 FloatingWorldOrigin.playerInteracts.Clear();
                 FloatingWorldOrigin.players.Add(FloatingWorldOrigin.origin);
@@ -334,6 +339,8 @@ public class StartMenu : MonoBehaviour
                 Destroy(FloatingWorldOrigin.players[i].parent.gameObject);
             }
         }
+        while (InputUser.all.Count > 0) InputUser.all[0].UnpairDevicesAndRemoveUser();
+        FloatingWorldOrigin.players.Clear();
         FloatingWorldOrigin.playerInteracts.Clear();
         FloatingWorldOrigin.players.Add(FloatingWorldOrigin.origin);
     }

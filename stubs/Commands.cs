@@ -167,6 +167,8 @@ public static class Commands
         string line = new string(' ', depth * 2) + gameObject.name + " " + F(gameObject.transform.position) + (gameObject.activeInHierarchy ? "" : " inactive");
         if (gameObject.TryGetComponent(out Camera camera)) line += " camera rect " + Numbers(camera.rect.x, camera.rect.y, camera.rect.width, camera.rect.height);
         if (gameObject.TryGetComponent(out LineRenderer lineRenderer) && lineRenderer.enabled) line += $" line [{string.Join(" ", Enumerable.Range(0, lineRenderer.positionCount).Select(i => F(lineRenderer.GetPosition(i))))}]";
+        // A mesh drawn with overlays (several materials, as an outline adds) lists them.
+        if (gameObject.TryGetComponent(out MeshRenderer meshRenderer) && meshRenderer.sharedMaterials.Length > 1) line += $" materials [{string.Join(", ", meshRenderer.sharedMaterials.Select(m => m?.name))}]";
         if (gameObject.TryGetComponent(out Graphic graphic)) line += " colour " + Numbers(graphic.color.r, graphic.color.g, graphic.color.b, graphic.color.a);
         if (gameObject.TryGetComponent(out TMP_Text text)) line += $" text \"{text.text}\"";
         if (gameObject.TryGetComponent(out Slider slider)) line += " value " + F(slider.value);

@@ -90,6 +90,8 @@ public class Renderer : Component
         }
         set => m_Materials = (Material[])value.Clone();
     }
+
+    public Material[] sharedMaterials => (Material[])m_Materials.Clone();
 }
 
 public class MeshRenderer : Renderer

@@ -10,7 +10,7 @@ public class PauseMenuTests
     public void RaisedLookSensitivityTurnsThePlayerFurtherAfterResume()
     {
         string output = Host.Run([.. play, "move Mouse/delta 100 0", "look Camera", "press Keyboard/escape", "wait 40",
-            "move Mouse/delta 100 100", "look Camera", "look Pause Canvas",
+            "move Mouse/delta 100 100", "look Camera", "look Pause Canvas", "look Cursor Canvas",
             "set Look Sensitivity 1 40", "click Resume", "wait 40", "move Mouse/delta 100 0", "look Camera"]);
         // The camera's x and z: 4 degrees at first, none while paused, then 20 more.
         string[] turns = Regex.Matches(output, @"Camera \((\S+) \S+ (\S+)\)").Select(m => m.Groups[1].Value + m.Groups[2].Value).ToArray();
@@ -32,7 +32,7 @@ public class PauseMenuTests
         Assert.Contains("Player Settings 2 (1280.00, 720.00, 0.00)", output);
         Assert.Contains("text \"Rope Simulation Quality", output);
         // Half the segments: the 8 m rope is rebuilt with 1 m between points.
-        Assert.Contains("line [(0.00, -2.00, 0.00) (0.00, -3.00, 0.00) (0.00, -4.00, 0.00)", output);
+        Assert.Contains("line [(-19.00, 0.00, 0.00) (-19.00, -1.00, 0.00) (-19.00, -2.00, 0.00)", output);
         // Hour 6: the sun is on the horizon.
         Assert.Contains("Sun Disc (100.00, 0.00, 0.00)", output);
         // Applied on close; nothing is printed after Quit.

@@ -6,16 +6,15 @@ namespace Pigeon;
 /// <summary>A cursor moved by its player's look input or the mouse, kept inside its area of 3840 x 2160.</summary>
 public class UICursor : MonoBehaviour
 {
-    /// <summary>The player above the cursor at Awake; Setup reparents it away.</summary>
+    /// <summary>The player above the cursor, if any.</summary>
     PlayerInteract player;
     Rect area;
 
     void Awake() => player = GetComponentInParent<PlayerInteract>();
 
-    /// <summary>Moves the cursor onto the canvas, over the whole screen or its player's share.</summary>
+    /// <summary>Keeps the cursor over the whole screen or its player's share; it stays on its own canvas, so hiding that hides it.</summary>
     public void Setup(Canvas canvas, bool useFullScreen)
     {
-        transform.SetParent(canvas.transform, false);
         area = useFullScreen || !player
             ? new Rect(0f, 0f, 3840f, 2160f)
             : new Rect(player.ScreenLeft, player.ScreenBottom, player.ScreenRight - player.ScreenLeft, player.ScreenTop - player.ScreenBottom);

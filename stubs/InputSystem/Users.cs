@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input System package: input users and device pairing, and the small
-// collection types the API hands out. Leaves out user removal, control schemes and lost devices.
+// collection types the API hands out. A user holds the one device it was paired with. Leaves out
+// control schemes and lost devices.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,6 +26,10 @@ namespace UnityEngine.InputSystem.Users
             paired.Add(device);
             return new InputUser { device = device };
         }
+
+        public static ReadOnlyArray<InputUser> all => new(paired.Select(d => new InputUser { device = d }).ToArray());
+
+        public void UnpairDevicesAndRemoveUser() => paired.Remove(device);
 
         public void AssociateActionsWithUser(IInputActionCollection actions) => actions.devices = new ReadOnlyArray<InputDevice>(new[] { device });
 

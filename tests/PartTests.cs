@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class PartTests
+{
+    /// <summary>Single player, landed, the part spawner's balloon ahead.</summary>
+    static string Play(params string[] commands) =>
+        Host.Run(new[] { "wait 30", "click Start", "click Play", "click Single Player", "wait 200" }.Concat(commands).ToArray());
+
+    /// <summary>What each `look NAME` printed, in order.</summary>
+    static string[] Looks(string output, string name) =>
+        Regex.Matches(output, $"^{Regex.Escape(name)} .*(\n .*)*", RegexOptions.Multiline).Select(match => match.Value).ToArray();
+
+    const string PlacedOnHull = @"\n  Balloon \(0\.00, [\d.]+, 5\.00\)";
+
+    [Fact]
+    public void PickUpAPartAndPlaceItOnAnother()
+    {
+        string output = Play("look Player Canvas", "look Part Spawner(Clone)", "press Mouse/leftButton", "look Camera",
+            "move Mouse/delta 0 -150", "wait 20", "press Mouse/leftButton", "look Part Spawner(Clone)");
+        Assert.Contains("text \"Balloon\"", output);
+        Assert.Contains("text \"Lift\"", output);
+        Assert.Matches(@"\n  Balloon .* materials \[.*, Outline Mask, Outline Fill\]", output);
+        // Held before the camera, no longer outlined; placed against the hull, in the hull's airship.
+        string held = Looks(output, "Camera")[0];
+        Assert.Contains("  Balloon (", held);
+        Assert.DoesNotContain("Outline", held);
+        Assert.Matches(PlacedOnHull, Looks(output, "Part Spawner(Clone)")[1]);
+    }
+
+    [Fact]
+    public void APartNeedsASurfaceAndTurnsWhileTheViewStaysStill()
+    {
+        string output = Play("press Mouse/leftButton", "move Mouse/delta 0 2000", "press Mouse/leftButton", "look Hint", "look Camera",
+            "hold Keyboard/r", "move Mouse/delta 100 100", "look Camera", "release Keyboard/r",
+            "move Mouse/delta 0 -2150", "press Mouse/leftButton", "look Part Spawner(Clone)");
+        // Aimed at the sky, the part stays held and a hint tells why.
+        Assert.Contains("text \"Aim at a surface to place\"", output);
+        string[] camera = Looks(output, "Camera");
+        Assert.Contains("  Balloon", camera[0]);
+        Assert.StartsWith(camera[0].Split('\n')[0], camera[1]);
+        Assert.Contains("  Rotation Arrows", camera[1]);
+        // The arrows, still shrinking, are not what it is placed on.
+        Assert.Matches(PlacedOnHull, output);
+    }
+
+    [Fact]
+    public void RideTheRopeUseTheRespawnStationAndDropAPartOnDeath()
+    {
+        string output = Play("press Mouse/leftButton", "hold Mouse/rightButton", "move Mouse/delta 503 -60", "press Keyboard/e",
+            "release Mouse/rightButton", "move Mouse/delta -2250 0", "hold Keyboard/w", "wait 140", "release Keyboard/w", "wait 20",
+            "press Keyboard/space", "wait 3", "press Keyboard/e", "wait 2", "look Rideable Rope", "wait 60", "look Rideable Rope",
+            "hold Keyboard/w", "wait 700", "release Keyboard/w", "look Airship", "click Respawn At Station", "look Player Body");
+        // The rope's end follows the rider, then hangs free once the landing ends the ride.
+        string[] rope = Looks(output, "Rideable Rope");
+        Assert.DoesNotContain("(-19.00, -8.00, 0.00)]", rope[0]);
+        Assert.Contains("(-19.00, -8.00, 0.00)]", rope[1]);
+        Assert.Matches(@"\nAirship .*\n  Balloon ", output);
+        Assert.Matches(@"^Player Body \(2\.00, [\d.]+, 6\.00\)", Looks(output, "Player Body")[0]);
+    }
+}

@@ -1,0 +1,53 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class StartMenuTests
+{
+    [Fact]
+    public void SinglePlayerGetsControlsOnceTheCameraHasFlownIn()
+    {
+        string output = Host.Run("wait 30", "click Start", "click Play", "click Single Player", "wait 20", "look Menu Camera",
+            "hold Keyboard/w", "wait 20", "release Keyboard/w", "wait 60", "look Player Body", "hold Keyboard/w", "wait 30", "look Player Body");
+        MatchCollection bodies = Regex.Matches(output, @"Player Body \(\S+, \S+, (\S+)\)");
+        Assert.Contains("Menu Camera (", output);
+        // w held while the camera flies in does nothing; once it has landed, w walks.
+        Assert.Equal("0.00", bodies[0].Groups[1].Value);
+        Assert.True(float.Parse(bodies[1].Groups[1].Value) > 0.5f);
+    }
+
+    [Fact]
+    public void TwoPlayersPairAndSplitTheScreen()
+    {
+        string output = Host.Run("wait 30", "click Start", "click Play", "click Two Players", "wait 2",
+            "press Keyboard/space", "press Gamepad1/buttonSouth", "wait 150", "look Floating World Origin", "look Player Select");
+        Assert.Contains("camera rect (0.00, 0.50, 1.00, 0.50)", output);
+        Assert.Contains("camera rect (0.00, 0.00, 1.00, 0.50)", output);
+        Assert.Equal(2, Regex.Matches(output, "Player Body").Count);
+        Assert.Contains("Player Select 1 Text (960.00, 810.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Mouse & Keyboard\"", output);
+        Assert.Contains("Player Select 2 Text (960.00, 270.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Gamepad1\"", output);
+    }
+
+    [Fact]
+    public void BackingOutOfPairingFreesTheDevicesAndKeepsTheWorld()
+    {
+        string output = Host.Run("wait 30", "click Start", "click Play",
+            // Escape before anyone joined, then after the keyboard joined, then the back button.
+            "click Two Players", "wait 2", "press Keyboard/escape",
+            "click Three Players", "wait 2", "look Two Players Title", "press Keyboard/space", "press Keyboard/escape",
+            "click Three Players", "wait 2", "press Gamepad1/buttonSouth", "press Keyboard/space", "look Player Select 2 Text", "click Player Select Back",
+            "click Three Players", "wait 2", "press Keyboard/space", "press Gamepad1/buttonSouth", "press Gamepad/buttonSouth",
+            "wait 150", "look Floating World Origin", "look Player Select");
+        Assert.Contains("Sky (", output);
+        Assert.Matches(@"Two Players Title \(.*\) inactive", output);
+        // The keyboard, freed each time, joins again; at the end its panel closes onto its screen.
+        Assert.Matches("Player Select 2 Text .*\"Mouse & Keyboard\"", output);
+        Assert.Contains("Player Select 1 Text (624.00, 810.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Mouse & Keyboard\"", output);
+        Assert.Contains("camera rect (0.65, 0.00, 0.35, 1.00)", output);
+    }
+
+    [Fact]
+    public void QuitEndsTheProgram()
+    {
+        Assert.DoesNotContain("Sky", Host.Run("wait 5", "click Quit To Desktop", "look Sky"));
+    }
+}
