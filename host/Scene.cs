@@ -199,7 +199,7 @@ public static class Scene
         return part;
     }
 
-    static ProceduralObject Foliage(string name, Transform prefabs, float minMass, float maxMass)
+    static ProceduralObject Foliage(string name, Transform prefabs, float height, float minMass, float maxMass)
     {
         ProceduralObject foliage = ScriptableObject.CreateInstance<ProceduralObject>();
         foliage.name = name;
@@ -214,8 +214,8 @@ public static class Scene
         foliage.variants = new GameObject[2];
         for (int i = 0; i < foliage.variants.Length; i++)
         {
-            GameObject variant = Box(name + " " + (i + 1), prefabs, Vector3.zero, new Vector3(0.5f, 2f + i, 0.5f));
-            Box("Leaves", variant.transform, Vector3.up * 0.5f, new Vector3(4f, 0.5f, 4f));
+            GameObject variant = Box(name + " " + (i + 1), prefabs, Vector3.zero, new Vector3(0.5f, height + i, 0.5f));
+            Box("Leaves", variant.transform, Vector3.up * 0.5f, new Vector3(4f, 1f / (height + i), 4f));
             if (maxMass > minMass)
             {
                 variant.AddComponent<Rigidbody>().isKinematic = true;
@@ -253,8 +253,8 @@ public static class Scene
         islands.objectWeightingCurve = islands.objectScaleCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         islands.maxObjectDistanceFromPlayer = 600;
         islands.minObjectHeight = -300;
-        islands.trees = new[] { Foliage("Tree", prefabs, 5f, 20f) };
-        islands.bushes = new[] { Foliage("Bush", prefabs, 1f, 1f) };
+        islands.trees = new[] { Foliage("Tree", prefabs, 8f, 5f, 20f) };
+        islands.bushes = new[] { Foliage("Bush", prefabs, 1f, 1f, 1f) };
         islands.minObjectSubtypes = 1;
         islands.maxObjectSubtypes = 3;
         islands.woodBaseColor = new Color(0.4f, 0.3f, 0.2f);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Collider, BoxCollider and MeshCollider: shapes for Physics raycasts and body moves.
-// Leaves out: physic materials, contact offset, convex meshes (a mesh is its triangles, hit from both
-// sides) and the other shapes.
+// Leaves out: physic materials, contact offset, convex meshes (a mesh is its triangles, hit on their front
+// faces) and the other shapes.
 using System;
 using System.Linq;
 
@@ -114,6 +114,9 @@ namespace UnityEngine
             if (cachedBasis != null && sharedMesh == cachedMesh && meshBounds.center == cachedBounds.center
                 && meshBounds.extents == cachedBounds.extents && b.SequenceEqual(cachedBasis)) return;
             (cachedMesh, cachedBounds, cachedBasis, triangles) = (sharedMesh, meshBounds, b, sharedMesh.triangles);
+            // A mirroring transform keeps the faces' outward side, as Unity's does, by reversing the winding.
+            if (Vector3.Dot(Vector3.Cross(b[1], b[2]), b[3]) < 0f)
+                for (int t = 0; t < triangles.Length; t += 3) (triangles[t + 1], triangles[t + 2]) = (triangles[t + 2], triangles[t + 1]);
             world = sharedMesh.vertices.Select(v => b[0] + b[1] * v.x + b[2] * v.y + b[3] * v.z).ToArray();
             worldMin = worldMax = world.FirstOrDefault(b[0]);
             foreach (Vector3 v in world) Grow(ref worldMin, ref worldMax, v);
@@ -141,10 +144,10 @@ namespace UnityEngine
             for (int t = 0; t < triangles.Length; t += 3)
             {
                 if (!Overlaps(boxes[t / 3].min, boxes[t / 3].max, lo, hi)) continue;
-                // Moller-Trumbore, both faces.
+                // Moller-Trumbore, front faces only: like Unity's, a ray from behind a face passes it.
                 Vector3 a = world[triangles[t]], e1 = world[triangles[t + 1]] - a, e2 = world[triangles[t + 2]] - a, p = Vector3.Cross(direction, e2);
                 float det = Vector3.Dot(e1, p);
-                if (Math.Abs(det) < 1e-12f) continue;
+                if (det < 1e-12f) continue;
                 foreach (Vector3 origin in origins)
                 {
                     Vector3 s = origin - a;
@@ -153,9 +156,7 @@ namespace UnityEngine
                     Vector3 q = Vector3.Cross(s, e1);
                     float v = Vector3.Dot(direction, q) / det, d = Vector3.Dot(e2, q) / det;
                     if (v < -Edge || u + v > 1f + Edge || d < 0f || d > hit.distance) continue;
-                    Vector3 normal = Vector3.Cross(e1, e2).normalized;
-                    hit = new RaycastHit { point = origin + direction * d, distance = d, collider = this,
-                        normal = Vector3.Dot(normal, direction) > 0f ? -normal : normal };
+                    hit = new RaycastHit { point = origin + direction * d, distance = d, collider = this, normal = Vector3.Cross(e1, e2).normalized };
                 }
             }
         }
