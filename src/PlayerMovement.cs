@@ -7,7 +7,7 @@ using UnityEngine;
 public class PlayerMovement : MonoBehaviour
 {
     public float walkSpeed = 6f, sprintSpeed = 10f, acceleration = 60f, airAcceleration = 10f, jumpForce = 5f;
-    public float groundCheckDistance = 1.5f;
+    public float groundCheckDistance = 1.1f;
 
     public Rigidbody Rigidbody { get; private set; }
     public bool Grounded { get; private set; }
@@ -28,7 +28,13 @@ public class PlayerMovement : MonoBehaviour
 
     void FixedUpdate()
     {
-        Grounded = Physics.Raycast(transform.position, Vector3.down, out _, groundCheckDistance, PlayerInteract.raycastLayerMask, QueryTriggerInteraction.Ignore);
+        // Down from the centre and near the four bottom corners, so a body resting on a slope by a corner is grounded.
+        Grounded = false;
+        for (int i = 0; i < 5; i++)
+        {
+            Vector3 corner = i == 0 ? Vector3.zero : new Vector3(i % 2 == 0 ? 0.45f : -0.45f, 0f, i < 3 ? 0.45f : -0.45f);
+            Grounded |= Physics.Raycast(transform.position + corner, Vector3.down, out _, groundCheckDistance, PlayerInteract.raycastLayerMask, QueryTriggerInteraction.Ignore);
+        }
         if (Rigidbody.isKinematic || playerInteract.InteractionLockRequests > 0)
         {
             return;

@@ -22,7 +22,7 @@ public class GrappleTests
     {
         string[] looks = Play("hold Keyboard/w;wait 40;release Keyboard/w;wait 30;move Mouse/delta 0 -800;press Keyboard/q;look Player Body;"
             + string.Concat(Enumerable.Repeat("move Mouse/scroll 0 1;", 10)) + "hold Keyboard/s;wait 60;release Keyboard/s;look Player Body;press Keyboard/q;look Player Body");
-        Assert.Contains("(-0.03, 1.60, 6.05)]", looks[1]);
+        Assert.Contains("(-0.04, 1.60, 6.03)]", looks[1]);
         Assert.Equal(3.28, Span(looks[1]), 0.01);
         // Reeled in past the minimum length of 2, then walking away is held at it.
         Assert.InRange(Span(looks[2]), 1.95, 2.1);

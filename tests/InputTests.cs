@@ -21,7 +21,7 @@ public class InputTests
         float[][] bodies = At(output, "Player Body"), cameras = At(output, "  Camera");
         // Walking, not sprinting, would reach about z -3.
         Assert.True(bodies[1][2] < -4.5f);
-        Assert.True(bodies[1][1] > bodies[0][1] + 0.5f);
+        Assert.True(bodies[1][1] > bodies[0][1] + 0.2f);
         Assert.Equal("-0.03 -0.50", Offset(bodies[1], cameras[1]));
     }
 

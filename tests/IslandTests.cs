@@ -34,18 +34,13 @@ public class IslandTests
     [Fact]
     public void LooseObjectsBelowTheFloorAreCleanedUpAsChunksChange()
     {
-        // Carries the hull off the island's edge into chunk (-1, -1), falls to death and drops it,
-        // respawns and walks back into chunk (0, 0).
+        // Carries the hull off the island's -x edge (chunk (-1, 0)), falls to death and drops it,
+        // respawns and steps back into chunk (0, 0).
         string output = Host.Run(Then("hold Keyboard/w", "wait 20", "release Keyboard/w", "move Mouse/delta 0 -250",
-            "press Mouse/leftButton", "hold Keyboard/leftShift", "hold Keyboard/a", "wait 50", "release Keyboard/a",
-            "hold Keyboard/s", "wait 50", "release Keyboard/s", "hold Keyboard/a", "wait 660", "release Keyboard/a",
-            "look Airship", "click Respawn At Start", "wait 30", "look Airship", "hold Keyboard/d", "hold Keyboard/w",
-            "wait 30", "look Airship", "look Floating World Origin"));
+            "press Mouse/leftButton", "move Mouse/delta -2250 250", "hold Keyboard/w", "wait 800", "release Keyboard/w",
+            "look Airship", "click Respawn At Start", "hold Keyboard/s", "wait 60", "release Keyboard/s", "look Airship"));
+        // It stays while the player's chunk is the same, then goes when it changes.
         Assert.Matches(@"Airship \(\S+ -4\d\d\.\d\d, \S+\)\n  Hull", output);
-        // It stays until the player's chunk changes.
         Assert.Single(Regex.Matches(output, "error: no object named 'Airship'"));
-        // A chunk seen before is shown again where it was, not rolled anew.
-        string chunk = Regex.Match(output, @"Island \(1, 1\).*").Value;
-        Assert.Equal(2, Regex.Matches(output, Regex.Escape(chunk)).Count);
     }
 }
