@@ -43,7 +43,7 @@ public static class Scene
         sky.AddComponent<AtmosPad>().sun = sun;
         origin.pauseMenu = PauseMenu(origin.transform, sky.AddComponent<MassiveCloudsPhysicsCloud>());
         Islands(prefabs);
-        Instantiate(partSpawner, origin.transform).transform.localPosition = new Vector3(0f, 12f, 6f);
+        UnityEngine.Object.Instantiate(partSpawner, origin.transform).transform.localPosition = new Vector3(0f, 12f, 6f);
         RideableRope rope = New("Rideable Rope", origin.transform).AddComponent<RideableRope>();
         rope.transform.localPosition = new Vector3(-19f, 0f, 0f);
         rope.length = 8f;
@@ -55,8 +55,6 @@ public static class Scene
         StartMenu(Player(prefabs, partSpawner));
         EngineLoop.EndSceneLoad();
     }
-
-    static T Instantiate<T>(T original, Transform parent) where T : UnityEngine.Object => UnityEngine.Object.Instantiate(original, parent);
 
     static GameObject New(string name, Transform parent, params Type[] components)
     {
@@ -135,13 +133,11 @@ public static class Scene
         return cursor;
     }
 
-    static EventTrigger OnHover(Component element, UnityAction onHover)
+    static void OnHover(Component element, UnityAction onHover)
     {
-        EventTrigger trigger = element.gameObject.AddComponent<EventTrigger>();
         EventTrigger.Entry entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
         entry.callback.AddListener(data => onHover());
-        trigger.triggers.Add(entry);
-        return trigger;
+        element.gameObject.AddComponent<EventTrigger>().triggers.Add(entry);
     }
 
     static EasySlider Slider(string name, Transform parent, Vector2 position, UnityAction<float> onChange, UnityAction onHover, float value)

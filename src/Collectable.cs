@@ -115,10 +115,9 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
 
     void SetCollidersEnabled(bool enabled) => Array.ForEach(colliders, collider => collider.enabled = enabled);
 
-    /// <summary>Leaves its airship (destroyed if left empty) and the cleanup list.</summary>
+    /// <summary>Leaves its airship, which is destroyed if left empty.</summary>
     void LeaveAirship()
     {
-        ProceduralIslands.cleanupList.Remove(gameObject);
         if (!AirshipGroup)
         {
             return;
@@ -145,11 +144,19 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
         AirshipGroup = group;
         group.parts.Add(this);
         transform.SetParent(group.transform);
-        ProceduralIslands.cleanupList.Add(gameObject);
+        // Listed once and kept while held, so a cleanup run's list changes only by its own removals and by destruction.
+        if (!ProceduralIslands.cleanupList.Contains(gameObject))
+        {
+            ProceduralIslands.cleanupList.Add(gameObject);
+        }
         OnRigidbodyChanged?.Invoke(group.GetComponent<Rigidbody>());
     }
 
-    void OnDestroy() => LeaveAirship();
+    void OnDestroy()
+    {
+        ProceduralIslands.cleanupList.Remove(gameObject);
+        LeaveAirship();
+    }
 
     public string GetTitleText() => title;
     public string GetTextLeft() => textLeft;

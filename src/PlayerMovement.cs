@@ -30,10 +30,10 @@ public class PlayerMovement : MonoBehaviour
     {
         // Down from the centre and near the four bottom corners, so a body resting on a slope by a corner is grounded.
         Grounded = false;
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 5 && !Grounded; i++)
         {
             Vector3 corner = i == 0 ? Vector3.zero : new Vector3(i % 2 == 0 ? 0.45f : -0.45f, 0f, i < 3 ? 0.45f : -0.45f);
-            Grounded |= Physics.Raycast(transform.position + corner, Vector3.down, out _, groundCheckDistance, PlayerInteract.raycastLayerMask, QueryTriggerInteraction.Ignore);
+            Grounded = Physics.Raycast(transform.position + corner, Vector3.down, out _, groundCheckDistance, PlayerInteract.raycastLayerMask, QueryTriggerInteraction.Ignore);
         }
         if (Rigidbody.isKinematic || playerInteract.InteractionLockRequests > 0)
         {

@@ -69,7 +69,6 @@ public class Material : Object
     public Material(Material source) => (name, m_Colors) = (source.name, new Dictionary<string, Color>(source.m_Colors));
 
     public void SetColor(string name, Color value) => m_Colors[name] = value;
-    public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : new Color(0f, 0f, 0f);
 }
 
 /// <summary>Holds materials; <c>material</c> and <c>materials</c> give this renderer its own copies on first access, as Unity does.</summary>

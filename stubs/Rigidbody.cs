@@ -57,9 +57,9 @@ namespace UnityEngine
             }
             float reach = move.magnitude + Skin;
             Vector3 r = new Vector3(reach, reach, reach);
-            // Another body already overlapping this one (as two spawned at one place) is passed through until they part.
+            // Another free body already overlapping this one (as two spawned at one place) is passed through until they part.
             List<Collider> obstacles = colliders.Where(c => !c.isTrigger && !InHierarchy(c.transform) && c.Overlaps(min - r, max + r)
-                && !(c.attachedRigidbody && own && c.Overlaps(min, max))).ToList();
+                && !(c.attachedRigidbody is { isKinematic: false } && own && c.Overlaps(min, max))).ToList();
             Vector3[] offsets = new Vector3[own ? 27 : 1];
             for (int i = 0; i < offsets.Length; i++) offsets[i] = Vector3.Scale(max - min, new Vector3(i % 3, i / 3 % 3, i / 9) * 0.5f) + min - position;
             Vector3[] At(Vector3 p) => offsets.Select(o => p + o).ToArray();

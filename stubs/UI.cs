@@ -22,7 +22,7 @@ public class Image : MaskableGraphic
 {
 }
 
-/// <summary>A value between minValue and maxValue (whole numbers if wholeNumbers).</summary>
+/// <summary>A value between minValue and maxValue.</summary>
 public class Slider : MonoBehaviour
 {
     [Serializable]
@@ -31,14 +31,12 @@ public class Slider : MonoBehaviour
     }
 
     float m_MinValue, m_MaxValue = 1f, m_Value;
-    bool m_WholeNumbers;
     public SliderEvent onValueChanged = new();
 
     public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
     public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-    public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
 
-    /// <summary>Setting clamps (and rounds if wholeNumbers) and calls onValueChanged if the value changed.</summary>
+    /// <summary>Setting clamps and calls onValueChanged if the value changed.</summary>
     public float value { get => m_Value; set => Set(value, true); }
 
     public void SetValueWithoutNotify(float input) => Set(input, false);
@@ -46,7 +44,6 @@ public class Slider : MonoBehaviour
     void Set(float input, bool notify)
     {
         float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-        if (m_WholeNumbers) v = MathF.Round(v);
         if (v == m_Value) return;
         m_Value = v;
         if (notify) onValueChanged.Invoke(v);

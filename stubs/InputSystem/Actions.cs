@@ -238,12 +238,10 @@ public static class InputActionRebindingExtensions
     public sealed class RebindingOperation : IDisposable
     {
         internal int bindingIndex;
-        readonly List<string> excluded = new();
         string cancelPath;
         Action<RebindingOperation> onComplete, onCancel;
 
         public InputAction action { get; internal set; }
-        public InputControl selectedControl { get; private set; }
 
         RebindingOperation With(Action change)
         {
@@ -251,7 +249,6 @@ public static class InputActionRebindingExtensions
             return this;
         }
 
-        public RebindingOperation WithControlsExcluding(string path) => With(() => excluded.Add(path));
         public RebindingOperation WithCancelingThrough(string binding) => With(() => cancelPath = binding);
         public RebindingOperation OnComplete(Action<RebindingOperation> callback) => With(() => onComplete = callback);
         public RebindingOperation OnCancel(Action<RebindingOperation> callback) => With(() => onCancel = callback);
@@ -263,9 +260,8 @@ public static class InputActionRebindingExtensions
 
         internal void OnPress(List<ButtonControl> pressed)
         {
-            ButtonControl button = pressed.FirstOrDefault(b => Matches(cancelPath, b) || action.HeardDevices.Contains(b.device) && !excluded.Any(p => Matches(p, b)));
+            ButtonControl button = pressed.FirstOrDefault(b => Matches(cancelPath, b) || action.HeardDevices.Contains(b.device));
             if (button == null) return;
-            selectedControl = button;
             InputSystem.rebinds.Remove(this);
             if (Matches(cancelPath, button))
             {

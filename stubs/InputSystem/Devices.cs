@@ -58,7 +58,6 @@ namespace UnityEngine.InputSystem
     {
         public static Keyboard current => InputSystem.keyboard;
         public ButtonControl escapeKey => Button("escape");
-        public ButtonControl spaceKey => Button("space");
 
         internal Keyboard() : base("Keyboard", "Keyboard") =>
             Add<ButtonControl>(string.Join(",", "abcdefghijklmnopqrstuvwxyz1234567890".ToCharArray()) + ",escape=Esc,leftCtrl=Left Control,rightCtrl=Right Control,"
@@ -68,7 +67,6 @@ namespace UnityEngine.InputSystem
     public class Mouse : InputDevice
     {
         public static Mouse current => InputSystem.mouse;
-        public ButtonControl leftButton => Button("leftButton");
         public Vector2Control delta => (Vector2Control)this["delta"];
 
         internal Mouse() : base("Mouse", "Mouse")
@@ -82,10 +80,7 @@ namespace UnityEngine.InputSystem
     {
         /// <summary>The gamepad used last ("Gamepad" until another is used).</summary>
         public static Gamepad current => InputSystem.currentGamepad;
-        public static ReadOnlyArray<Gamepad> all => new(InputSystem.gamepads);
         public ButtonControl buttonEast => Button("buttonEast");
-        public ButtonControl startButton => Button("start");
-        public ButtonControl selectButton => Button("select");
 
         internal Gamepad(string deviceName) : base(deviceName, "Gamepad")
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Quaternion: rotations with Unity's Euler order (Z, then X, then Y, in degrees).
-// Leaves out Angle, Slerp, RotateTowards, SetLookRotation, ToAngleAxis, Dot, equality and the indexer.
+// Leaves out Angle, Slerp, RotateTowards, LookRotation, SetLookRotation, ToAngleAxis, Dot, equality and the indexer.
 using System;
 
 namespace UnityEngine;
@@ -74,35 +74,6 @@ public struct Quaternion
         }
         Vector3 c = Vector3.Cross(a, b);
         return new Quaternion(c.x, c.y, c.z, 1f + d).normalized;
-    }
-
-    /// <summary>Rotation whose forward is <paramref name="forward"/> and whose up is as near world up as it can be.</summary>
-    public static Quaternion LookRotation(Vector3 forward)
-    {
-        Vector3 f = forward.normalized, r = Vector3.Cross(Vector3.up, f);
-        if (f.magnitude < 1e-5f) return identity;
-        if (r.magnitude < 1e-5f) return FromToRotation(Vector3.forward, f);
-        r = r.normalized;
-        Vector3 u = Vector3.Cross(f, r);
-        // Rotation matrix with columns r, u, f to quaternion.
-        float trace = r.x + u.y + f.z, s;
-        if (trace > 0f)
-        {
-            s = MathF.Sqrt(trace + 1f) * 2f;
-            return new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s).normalized;
-        }
-        if (r.x > u.y && r.x > f.z)
-        {
-            s = MathF.Sqrt(1f + r.x - u.y - f.z) * 2f;
-            return new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s).normalized;
-        }
-        if (u.y > f.z)
-        {
-            s = MathF.Sqrt(1f + u.y - r.x - f.z) * 2f;
-            return new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s).normalized;
-        }
-        s = MathF.Sqrt(1f + f.z - r.x - u.y) * 2f;
-        return new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s).normalized;
     }
 
     public static Quaternion Inverse(Quaternion q)
