@@ -36,15 +36,4 @@ public class InputTests
         float[][] bodies = At(output, "Player Body"), cameras = At(output, "  Camera");
         Assert.Equal(new[] { "0.00 -0.50", "0.00 -0.50", "-0.03 -0.50" }, bodies.Zip(cameras, Offset));
     }
-
-    [Fact]
-    public void EachPlayerHearsOnlyItsOwnDevices()
-    {
-        string output = Host.Run("wait 30", "click Start", "click Play", "click Two Players", "wait 2", "press Keyboard/space",
-            "press Gamepad1/buttonSouth", "wait 150", "move Gamepad/dpad 0 -1", "move Gamepad1/dpad 0 1", "move Mouse/delta 90 0",
-            "look Floating World Origin");
-        float[][] bodies = At(output, "Player Body"), cameras = At(output, "  Camera");
-        // Player 1 (keyboard and mouse) turned; player 2 (Gamepad1) zoomed in; the unpaired Gamepad did nothing.
-        Assert.Equal(new[] { "-0.09 -1.50", "0.00 -0.50" }, bodies.Zip(cameras, Offset));
-    }
 }

@@ -16,12 +16,14 @@ public class StartMenuTests
     }
 
     [Fact]
-    public void TwoPlayersPairAndSplitTheScreen()
+    public void TwoPlayersPairSplitTheScreenAndEachHearsOnlyItsOwnDevices()
     {
         string output = Host.Run("wait 30", "click Start", "click Play", "click Two Players", "wait 2",
-            "press Keyboard/space", "press Gamepad1/buttonSouth", "wait 150", "look Floating World Origin", "look Player Select");
-        Assert.Contains("camera rect (0.00, 0.50, 1.00, 0.50)", output);
-        Assert.Contains("camera rect (0.00, 0.00, 1.00, 0.50)", output);
+            "press Keyboard/space", "press Gamepad1/buttonSouth", "wait 150",
+            "move Gamepad/dpad 0 -1", "move Gamepad1/dpad 0 1", "move Mouse/delta 90 0", "look Floating World Origin", "look Player Select");
+        // Player 1 (keyboard and mouse) turned; player 2 (Gamepad1) zoomed in; the unpaired Gamepad did nothing.
+        Assert.Matches(@"Camera \(-0\.09, \S+, -1\.50\) camera rect \(0\.00, 0\.50, 1\.00, 0\.50\)", output);
+        Assert.Matches(@"Camera \(0\.00, \S+, -0\.50\) camera rect \(0\.00, 0\.00, 1\.00, 0\.50\)", output);
         Assert.Equal(2, Regex.Matches(output, "Player Body").Count);
         Assert.Contains("Player Select 1 Text (960.00, 810.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Mouse & Keyboard\"", output);
         Assert.Contains("Player Select 2 Text (960.00, 270.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Gamepad1\"", output);
