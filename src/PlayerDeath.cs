@@ -100,7 +100,7 @@ public class PlayerDeath : MonoBehaviour
         // Anchoring the canvas at ScreenBottom places the death screen relative to the player's
         // own screen area.
         canvasRectTransform.anchoredPosition = new Vector2(0, playerInteract.ScreenBottom);
-        if (PlayerInteract.pauseMenu.canvas.gameObject.activeSelf)
+        if (OptionsMenu.active)
         {
             // If the pause menu is currently active the player's cursor has
             // been enabled in preperation for when they leave the pause menu

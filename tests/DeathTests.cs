@@ -16,9 +16,12 @@ public class DeathTests
     [Fact]
     public void FallingBelowTheDeathHeightShowsTheDeathScreenAndRespawnAtStartBringsThePlayerBack()
     {
-        string output = Run(new string[0], "wait 500", "look Player Body", "click Respawn At Start", "look Floating World Origin", "wait 60", "look Player Body");
-        float[][] body = Looked(output, "Player Body");
+        // The pause menu was never opened: the dead player's view stays locked.
+        string output = Run(new string[0], "wait 500", "look Player Body", "look Camera", "move Mouse/delta 900 0", "move Mouse/scroll 0 3",
+            "look Camera", "click Respawn At Start", "look Floating World Origin", "wait 60", "look Player Body");
+        float[][] body = Looked(output, "Player Body"), camera = Looked(output, "Camera");
         Assert.True(body[0][1] < -400f);
+        Assert.Equal(camera[0], camera[1]);
         Assert.Contains("Death Screen (960.00, 0.00, 0.00)", output);
         Assert.Contains("text \"You fell\"", output);
         Assert.Contains("Respawn At Start (", output);
