@@ -38,8 +38,9 @@ public static class Scene
         FloatingWorldOrigin origin = New("Floating World Origin", null).AddComponent<FloatingWorldOrigin>();
         GameObject sky = New("Sky", origin.transform);
         Transform sun = New("Sun", sky.transform).transform;
-        // Where the sky draws the sun: opposite the light's forward.
+        // Where the sky draws the sun: opposite the light's forward. Noon, as the Time Of Day slider starts.
         New("Sun Disc", sun).transform.localPosition = Vector3.back * 100f;
+        sun.localRotation = Quaternion.Euler(90f, -90f, 0f);
         sky.AddComponent<AtmosPad>().sun = sun;
         origin.pauseMenu = PauseMenu(origin.transform, sky.AddComponent<MassiveCloudsPhysicsCloud>());
         Islands(prefabs);
@@ -126,10 +127,12 @@ public static class Scene
         return button;
     }
 
+    /// <summary>A cursor in OptionsMenu's default colours: the outer on the root, the inner on child 0.</summary>
     static Graphic Cursor(string name, Transform parent, Vector2 position)
     {
         Image cursor = UI<Image>(name, parent, position, new Vector2(48f, 48f), Vector2.zero);
-        UI<Image>(name + " Inner", cursor.transform, Vector2.zero, new Vector2(16f, 16f));
+        cursor.color = new Color(0f, 0f, 0.09f, OptionsMenu.PlayerControls.cursorOuterColorAlpha);
+        UI<Image>(name + " Inner", cursor.transform, Vector2.zero, new Vector2(16f, 16f)).color = new Color(0.1472f, 0.14f, 0.98f);
         return cursor;
     }
 
@@ -151,25 +154,26 @@ public static class Scene
         return easySlider;
     }
 
-    static ColorPicker Picker(string name, Transform parent, Vector2 position, UnityAction onChange, UnityAction onHover)
+    static ColorPicker Picker(string name, Transform parent, Vector2 position, UnityAction onChange, UnityAction onHover, Color color)
     {
         ColorPicker picker = UI<ColorPicker>(name, parent, position, new Vector2(800f, 180f));
-        foreach (string channel in new[] { " R", " G", " B" })
+        foreach ((string channel, float value) in new[] { (" R", color.r), (" G", color.g), (" B", color.b) })
         {
-            UI<Slider>(name + channel, picker.transform, Vector2.zero, new Vector2(800f, 60f)).maxValue = 1f;
+            UI<Slider>(name + channel, picker.transform, Vector2.zero, new Vector2(800f, 60f)).value = value;
         }
         picker.onColorChanged.AddListener(onChange);
         OnHover(picker, onHover);
         return picker;
     }
 
-    static TMP_Dropdown Dropdown(string name, Transform parent, Vector2 position, UnityAction<int> onChange, UnityAction onHover, params string[] options)
+    static TMP_Dropdown Dropdown(string name, Transform parent, Vector2 position, UnityAction<int> onChange, UnityAction onHover, int value, params string[] options)
     {
         TMP_Dropdown dropdown = UI<TMP_Dropdown>(name, parent, position, new Vector2(600f, 90f));
         foreach (string option in options)
         {
             dropdown.options.Add(new TMP_Dropdown.OptionData(option));
         }
+        dropdown.value = value;
         dropdown.onValueChanged.AddListener(onChange);
         OnHover(dropdown, onHover);
         return dropdown;
@@ -298,13 +302,13 @@ public static class Scene
             menu.objectRotationSensitivitySliders[i] = Slider("Object Rotation Sensitivity" + number, controls, new Vector2(-1200f, 150f), menu.SetObjectRotationSensitivity, menu.SetInfoObjectRotationSensitivity, 33f);
             menu.cursorSizeSliders[i] = Slider("Cursor Size" + number, controls, new Vector2(-1200f, 0f), menu.SetCursorSize, menu.SetInfoCursorSize, 14f);
             menu.cursorSizePreviews[i] = Cursor("Cursor Size Preview" + number, controls, new Vector2(-600f, 0f)).transform;
-            menu.cursorColorInnerPickers[i] = Picker("Inner Color" + number, controls, new Vector2(-1200f, -200f), menu.SetCursorColorInner, menu.SetInfoCursorColor);
-            menu.cursorColorOuterPickers[i] = Picker("Outer Color" + number, controls, new Vector2(-1200f, -400f), menu.SetCursorColorOuter, menu.SetInfoCursorColor);
+            menu.cursorColorInnerPickers[i] = Picker("Inner Color" + number, controls, new Vector2(-1200f, -200f), menu.SetCursorColorInner, menu.SetInfoCursorColor, new Color(0.1472f, 0.14f, 0.98f));
+            menu.cursorColorOuterPickers[i] = Picker("Outer Color" + number, controls, new Vector2(-1200f, -400f), menu.SetCursorColorOuter, menu.SetInfoCursorColor, new Color(0f, 0f, 0.09f));
         }
         TMP_Dropdown width = null, height = null;
-        width = Dropdown("Resolution Width", panel, new Vector2(0f, 600f), i => menu.SetResolutionWidth(int.Parse(width.options[i].text)), menu.SetInfoResolution, "1280", "1920", "2560", "3840");
-        height = Dropdown("Resolution Height", panel, new Vector2(0f, 500f), i => menu.SetResolutionHeight(int.Parse(height.options[i].text)), menu.SetInfoResolution, "720", "1080", "1440", "2160");
-        Dropdown("Screen Mode", panel, new Vector2(0f, 400f), menu.SetFullscreenMode, menu.SetInfoScreenMode, "Exclusive Fullscreen", "Fullscreen Window", "Maximized Window", "Windowed");
+        width = Dropdown("Resolution Width", panel, new Vector2(0f, 600f), i => menu.SetResolutionWidth(int.Parse(width.options[i].text)), menu.SetInfoResolution, 1, "1280", "1920", "2560", "3840");
+        height = Dropdown("Resolution Height", panel, new Vector2(0f, 500f), i => menu.SetResolutionHeight(int.Parse(height.options[i].text)), menu.SetInfoResolution, 1, "720", "1080", "1440", "2160");
+        Dropdown("Screen Mode", panel, new Vector2(0f, 400f), menu.SetFullscreenMode, menu.SetInfoScreenMode, (int)Screen.fullScreenMode, "Exclusive Fullscreen", "Fullscreen Window", "Maximized Window", "Windowed");
         Slider("Lower Cloud Quality", panel, new Vector2(0f, 300f), menu.SetCloudQualityLower, menu.SetInfoCloudResolution, 100f);
         Slider("Upper Cloud Quality", panel, new Vector2(0f, 200f), menu.SetCloudQualityUpper, menu.SetInfoCloudResolution, 100f);
         Slider("Rope Simulation Quality", panel, new Vector2(0f, 100f), menu.SetRopeSimQuality, menu.SetInfoRopeSimQuality, 100f);
@@ -361,6 +365,8 @@ public static class Scene
         interact.previewColorLerpSpeed = 10f;
         interact.previewColorClear = new Color(0.3f, 0.6f, 1f, 0.5f);
         interact.previewColorObstructed = new Color(1f, 0.3f, 0.3f, 0.5f);
+        interact.cursorSensitivity = OptionsMenu.PlayerControls.cursorDefault;
+        interact.objectRotationSensitivity = OptionsMenu.PlayerControls.objectRotationDefault;
         interact.uiColorWhite = Color.white;
         interact.uiColorRed = Color.red;
         interact.arrowScaleSpeed = 10f;

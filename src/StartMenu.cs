@@ -296,7 +296,6 @@ public class StartMenu : MonoBehaviour
         inputManager.controls.Enable();
 
         FloatingWorldOrigin.players[0].parent.gameObject.SetActive(true);
-        OptionsMenu.AssignControlValues(0);
 
         Destroy(camera.gameObject);
     }

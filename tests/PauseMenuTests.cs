@@ -23,28 +23,30 @@ public class PauseMenuTests
     [Fact]
     public void SettingsReachTheGame()
     {
-        string output = Host.Run([.. play, "press Keyboard/escape", "set Inner Color 1 1 0 0", "click Player 2", "wait 180",
+        string output = Host.Run([.. play, "look Sun Disc", "press Keyboard/escape", "set Inner Color 1 R 1", "click Player 2", "wait 180",
             "hover Rope Simulation Quality", "set Rope Simulation Quality 50", "set Time Of Day 0",
-            "set Resolution Width 2", "set Screen Mode 3", "set Resolution Height 2", "look",
+            "set Resolution Width 0", "set Screen Mode 3", "set Resolution Height 2", "look",
             "click Resume", "wait 40", "look Crosshair", "press Keyboard/escape", "click Quit", "look Crosshair"]);
-        Assert.Contains("Screen 2560 x 1440 Windowed", output);
-        Assert.Contains("Player Settings 1 (3840.00, 720.00, 0.00)", output);
-        Assert.Contains("Player Settings 2 (1280.00, 720.00, 0.00)", output);
+        // Each choice starts where the game starts: noon, the screen's size and mode, the default cursor colours.
+        Assert.Contains("Sun Disc (0.00, 100.00, ", output);
+        Assert.Contains("Screen 1280 x 1440 Windowed", output);
+        Assert.Contains("Player Settings 1 (1920.00, 720.00, 0.00)", output);
+        Assert.Contains("Player Settings 2 (640.00, 720.00, 0.00)", output);
         Assert.Contains("text \"Rope Simulation Quality", output);
         // Half the segments: the 8 m rope is rebuilt with 1 m between points.
         Assert.Contains("line [(-19.00, 0.00, 0.00) (-19.00, -1.00, 0.00) (-19.00, -2.00, 0.00)", output);
         // Hour 6: the sun is on the horizon.
         Assert.Contains("Sun Disc (100.00, 0.00, 0.00)", output);
         // Applied on close; nothing is printed after Quit.
-        Assert.Single(Regex.Matches(output, @"Crosshair Inner .* colour \(1.00, 0.00, 0.00, 1.00\)"));
+        Assert.Single(Regex.Matches(output, @"Crosshair Inner .* colour \(1.00, 0.14, 0.98, 1.00\)"));
     }
 
     [Fact]
     public void DoesNotOpenWhileSomeoneIsDead()
     {
         string output = Host.Run([.. play, "hold Keyboard/a", "wait 200", "release Keyboard/a", "wait 800",
-            "press Keyboard/escape", "wait 40", "look Player Body", "look Pause Canvas"]);
+            "press Keyboard/escape", "wait 40", "look Player Body", "look Pause Menu"]);
         Assert.Contains("You fell", output);
-        Assert.Contains("Pause Canvas (960.00, 540.00, 0.00) inactive", output);
+        Assert.Contains("Pause Menu (960.00, 1620.00, 0.00)", output);
     }
 }
