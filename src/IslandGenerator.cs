@@ -14,8 +14,9 @@ public static class IslandGenerator
         {
             island = Generate(settings, coordinate);
         }
-        catch
+        catch (Exception exception)
         {
+            Debug.Log(exception);
         }
         callback(island);
     }

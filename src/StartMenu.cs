@@ -145,7 +145,10 @@ public class StartMenu : MonoBehaviour
                         Destroy(FloatingWorldOrigin.players[i].gameObject);
                     }
                 }
-                while (InputUser.all.Count > 0) InputUser.all[0].UnpairDevicesAndRemoveUser();
+                while (InputUser.all.Count > 0)
+                {
+                    InputUser.all[0].UnpairDevicesAndRemoveUser();
+                }
                 pairingPlayers = false;
                 FloatingWorldOrigin.players.Clear();
                 FloatingWorldOrigin.playerInteracts.Clear();
@@ -338,7 +341,10 @@ public class StartMenu : MonoBehaviour
                 Destroy(FloatingWorldOrigin.players[i].parent.gameObject);
             }
         }
-        while (InputUser.all.Count > 0) InputUser.all[0].UnpairDevicesAndRemoveUser();
+        while (InputUser.all.Count > 0)
+        {
+            InputUser.all[0].UnpairDevicesAndRemoveUser();
+        }
         FloatingWorldOrigin.players.Clear();
         FloatingWorldOrigin.playerInteracts.Clear();
         FloatingWorldOrigin.players.Add(FloatingWorldOrigin.origin);

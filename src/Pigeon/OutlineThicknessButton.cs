@@ -1,14 +1,15 @@
-namespace Pigeon;
-
-/// <summary>A button whose outline grows to show hover and click.</summary>
-public class OutlineThicknessButton : Button
+namespace Pigeon
 {
-    public RectOutline outline;
-    public float normalThickness, hoverThickness, clickThickness;
-
-    protected override void Show()
+    /// <summary>A button whose outline grows to show hover and click.</summary>
+    public class OutlineThicknessButton : Button
     {
-        base.Show();
-        outline.thickness = click ? clickThickness : hover ? hoverThickness : normalThickness;
+        public RectOutline outline;
+        public float normalThickness, hoverThickness, clickThickness;
+
+        protected override void Show()
+        {
+            base.Show();
+            outline.thickness = click ? clickThickness : hover ? hoverThickness : normalThickness;
+        }
     }
 }

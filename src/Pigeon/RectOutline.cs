@@ -1,9 +1,10 @@
 using UnityEngine.UI;
 
-namespace Pigeon;
-
-/// <summary>A UI graphic drawn as the outline of its rect, thickness units wide.</summary>
-public class RectOutline : MaskableGraphic
+namespace Pigeon
 {
-    public float thickness;
+    /// <summary>A UI graphic drawn as the outline of its rect, thickness units wide.</summary>
+    public class RectOutline : MaskableGraphic
+    {
+        public float thickness;
+    }
 }
