@@ -267,7 +267,7 @@ public static class Scene
 
     static OptionsMenu PauseMenu(Transform parent, MassiveCloudsPhysicsCloud clouds)
     {
-        Canvas canvas = New("Pause Canvas", parent).AddComponent<Canvas>();
+        Canvas canvas = New("Pause Canvas", parent, typeof(RectTransform)).AddComponent<Canvas>();
         OptionsMenu menu = UI<OptionsMenu>("Pause Menu", canvas.transform, new Vector2(0f, 2160f), new Vector2(3840f, 2160f));
         Transform panel = menu.transform;
         menu.canvas = canvas;
@@ -281,7 +281,6 @@ public static class Scene
         menu.lookSensitivitySliders = new EasySlider[players];
         menu.zoomSensitivitySliders = new EasySlider[players];
         menu.objectRotationSensitivitySliders = new EasySlider[players];
-        menu.cursorSizeSliders = new EasySlider[players];
         menu.cursorColorInnerPickers = new ColorPicker[players];
         menu.cursorColorOuterPickers = new ColorPicker[players];
         menu.cursorSizePreviews = new Transform[players];
@@ -300,7 +299,7 @@ public static class Scene
             menu.lookSensitivitySliders[i] = Slider("Look Sensitivity" + number, controls, new Vector2(-1200f, 450f), menu.SetLookSensitivity, menu.SetInfoLookSensitivity, 8f);
             menu.zoomSensitivitySliders[i] = Slider("Zoom Sensitivity" + number, controls, new Vector2(-1200f, 300f), menu.SetZoomSensitivity, menu.SetInfoZoomSensitivity, 17f);
             menu.objectRotationSensitivitySliders[i] = Slider("Object Rotation Sensitivity" + number, controls, new Vector2(-1200f, 150f), menu.SetObjectRotationSensitivity, menu.SetInfoObjectRotationSensitivity, 33f);
-            menu.cursorSizeSliders[i] = Slider("Cursor Size" + number, controls, new Vector2(-1200f, 0f), menu.SetCursorSize, menu.SetInfoCursorSize, 14f);
+            Slider("Cursor Size" + number, controls, new Vector2(-1200f, 0f), menu.SetCursorSize, menu.SetInfoCursorSize, 14f);
             menu.cursorSizePreviews[i] = Cursor("Cursor Size Preview" + number, controls, new Vector2(-600f, 0f)).transform;
             menu.cursorColorInnerPickers[i] = Picker("Inner Color" + number, controls, new Vector2(-1200f, -200f), menu.SetCursorColorInner, menu.SetInfoCursorColor, new Color(0.1472f, 0.14f, 0.98f));
             menu.cursorColorOuterPickers[i] = Picker("Outer Color" + number, controls, new Vector2(-1200f, -400f), menu.SetCursorColorOuter, menu.SetInfoCursorColor, new Color(0f, 0f, 0.09f));
@@ -355,10 +354,6 @@ public static class Scene
         interact.rotationArrows.localPosition = Vector3.forward * 3f;
         interact.rotationArrows.localScale = Vector3.zero;
         interact.rotationArrows.gameObject.SetActive(false);
-        interact.horizontalArrow = Box("Horizontal Arrow", interact.rotationArrows, Vector3.zero, new Vector3(2f, 0.1f, 0.1f)).GetComponent<Renderer>();
-        interact.verticalArrow = Box("Vertical Arrow", interact.rotationArrows, Vector3.zero, new Vector3(0.1f, 2f, 0.1f)).GetComponent<Renderer>();
-        // The arrows are drawn only: rays and bodies pass through them.
-        Array.ForEach(interact.rotationArrows.GetComponentsInChildren<Collider>(true), collider => collider.enabled = false);
         interact.previewMaterialClear = new Material(placeholder) { name = "Preview" };
         interact.outlineMaskMaterial = new Material(placeholder) { name = "Outline Mask" };
         interact.outlineFillMaterial = new Material(placeholder) { name = "Outline Fill" };
@@ -367,14 +362,11 @@ public static class Scene
         interact.previewColorObstructed = new Color(1f, 0.3f, 0.3f, 0.5f);
         interact.cursorSensitivity = OptionsMenu.PlayerControls.cursorDefault;
         interact.objectRotationSensitivity = OptionsMenu.PlayerControls.objectRotationDefault;
-        interact.uiColorWhite = Color.white;
-        interact.uiColorRed = Color.red;
         interact.arrowScaleSpeed = 10f;
         interact.interactInfoSpeed = 10f;
         interact.interactTitleWidth = 600f;
         interact.interactDetailWidth = 600f;
         interact.interactionInfoOffset = new Vector2(60f, 60f);
-        interact.interactionInfoScaleCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
 
         grapple.rope = new VertletRope { lineRenderer = New("Rope", body.transform).AddComponent<LineRenderer>() };
         grapple.rope.lineRenderer.enabled = false;
@@ -385,7 +377,7 @@ public static class Scene
         grapple.boostUpForce = 4f;
         grapple.boostCooldownTime = 2f;
 
-        Canvas canvas = New("Player Canvas", body.transform).AddComponent<Canvas>();
+        Canvas canvas = New("Player Canvas", body.transform, typeof(RectTransform)).AddComponent<Canvas>();
         interact.playerCanvas = canvas;
         Vector2 center = new Vector2(1920f, 1080f);
         interact.crosshair = Cursor("Crosshair", canvas.transform, center).rectTransform;
@@ -403,10 +395,8 @@ public static class Scene
         RectTransform actionHints = Rect("Action Hints", canvas.transform, new Vector2(3790f, 50f), new Vector2(600f, 300f), Vector2.zero);
         interact.actionHintInfoText = Button<Button>("Action Hint", Rect("Action Hint Panel", actionHints, Vector2.zero, new Vector2(600f, 300f)), Vector2.zero, null);
         interact.actionHintInfoText.GetComponentInChildren<TextMeshProUGUI>(true).text = "[Jump] Boost";
-        interact.lineRect = UI<Image>("Line", canvas.transform, center, new Vector2(4f, 200f), Vector2.zero);
-        interact.lineRightText = Text("Line Right Text", interact.lineRect.transform, new Vector2(300f, 0f), "");
 
-        Canvas cursorCanvas = New("Cursor Canvas", body.transform).AddComponent<Canvas>();
+        Canvas cursorCanvas = New("Cursor Canvas", body.transform, typeof(RectTransform)).AddComponent<Canvas>();
         interact.cursorCanvas = cursorCanvas;
         interact.cursor = Cursor("Cursor", cursorCanvas.transform, center).gameObject.AddComponent<UICursor>();
         cursorCanvas.gameObject.SetActive(false);
@@ -437,11 +427,8 @@ public static class Scene
         menu.ResetCamera();
         menu.mainMenuIndex = 0;
         menu.menuLength = -3840f;
-        menu.defaultGamepadLookSensitivity = 0.1f;
-        menu.defaultGamepadZoomSensitivity = 4f;
-        menu.playerSelectedAnimateSpeed = 4f;
 
-        menu.canvas = New("Start Canvas", null).AddComponent<Canvas>();
+        menu.canvas = New("Start Canvas", null, typeof(RectTransform)).AddComponent<Canvas>();
         Transform canvas = menu.canvas.transform;
         RectTransform menuRoot = Rect("Menu Root", canvas, Vector2.zero, new Vector2(3840f, 2160f));
         menu.menuMove = Rect("Menu Strip", menuRoot, new Vector2(3840f, 0f), new Vector2(3840f, 2160f));
@@ -479,7 +466,7 @@ public static class Scene
             menu.playerSelectText[i] = slot.GetComponentInChildren<TextMeshProUGUI>();
             menu.playerSelectText[i].text = "Press a button";
         }
-        menu.playerSelectBackButton = Button<Button>("Player Select Back", select, new Vector2(0f, -700f), () =>
+        Button<Button>("Player Select Back", select, new Vector2(0f, -700f), () =>
         {
             menu.StopPairingPlayersEarly();
             menu.ResetDeviceSelect();

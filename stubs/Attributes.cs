@@ -1,5 +1,5 @@
-// Stand-in for the UnityEngine attributes the scripts use. Only RequireComponent has an effect (in
-// AddComponent); the rest are for Unity's inspector and menus.
+// Stand-in for the UnityEngine attributes the scripts use, all for Unity's inspector and menus: none
+// has an effect here.
 using System;
 
 namespace UnityEngine;
@@ -19,10 +19,3 @@ public sealed class CreateAssetMenuAttribute : Attribute
 }
 
 public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-
-[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-public sealed class RequireComponent : Attribute
-{
-    public Type m_Type0;
-    public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-}

@@ -2,5 +2,4 @@
 // (see RectTransform). Leaves out render modes, sorting and rendering.
 namespace UnityEngine;
 
-[RequireComponent(typeof(RectTransform))]
 public sealed class Canvas : Behaviour { }

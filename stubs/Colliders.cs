@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
 
-        public Bounds bounds { get { WorldBounds(out Vector3 min, out Vector3 max); return new Bounds((min + max) * 0.5f, max - min); } }
-
         internal abstract void WorldBounds(out Vector3 min, out Vector3 max);
 
         /// <summary>Puts into hit the nearest hit of parallel rays (direction normalized) not beyond hit.distance.</summary>
@@ -100,20 +98,18 @@ namespace UnityEngine
         public Mesh sharedMesh;
 
         Mesh cachedMesh;
-        Bounds cachedBounds;
+        int cachedVersion;
         Vector3[] cachedBasis, world;
         int[] triangles;
         (Vector3 min, Vector3 max)[] boxes;
         Vector3 worldMin, worldMax;
 
-        /// <summary>World-space vertices, recomputed when the mesh (or its bounds) or the transform changes.</summary>
+        /// <summary>World-space vertices, recomputed when the mesh (or its triangles) or the transform changes.</summary>
         void Refresh()
         {
             Vector3[] b = Basis();
-            Bounds meshBounds = sharedMesh.bounds;
-            if (cachedBasis != null && sharedMesh == cachedMesh && meshBounds.center == cachedBounds.center
-                && meshBounds.extents == cachedBounds.extents && b.SequenceEqual(cachedBasis)) return;
-            (cachedMesh, cachedBounds, cachedBasis, triangles) = (sharedMesh, meshBounds, b, sharedMesh.triangles);
+            if (cachedBasis != null && sharedMesh == cachedMesh && sharedMesh.version == cachedVersion && b.SequenceEqual(cachedBasis)) return;
+            (cachedMesh, cachedVersion, cachedBasis, triangles) = (sharedMesh, sharedMesh.version, b, sharedMesh.triangles);
             // A mirroring transform keeps the faces' outward side, as Unity's does, by reversing the winding.
             if (Vector3.Dot(Vector3.Cross(b[1], b[2]), b[3]) < 0f)
                 for (int t = 0; t < triangles.Length; t += 3) (triangles[t + 1], triangles[t + 2]) = (triangles[t + 2], triangles[t + 1]);

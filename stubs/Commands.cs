@@ -115,15 +115,12 @@ public static class Commands
         hovered = target;
     }
 
-    /// <summary>Down, up and click, each sent to the first object from the target up that handles it.</summary>
+    /// <summary>Pointer down, sent to the first object from the target up that handles it (the game's buttons act on down).</summary>
     static void Click(GameObject target)
     {
         PointerTo(target);
         PointerEventData data = new(null);
-        void Send<T>(Action<T> call) => Array.ForEach(Chain(target).Select(Handlers<T>).FirstOrDefault(h => h.Length > 0) ?? [], call);
-        Send<IPointerDownHandler>(h => h.OnPointerDown(data));
-        Send<IPointerUpHandler>(h => h.OnPointerUp(data));
-        Send<IPointerClickHandler>(h => h.OnPointerClick(data));
+        Array.ForEach(Chain(target).Select(Handlers<IPointerDownHandler>).FirstOrDefault(h => h.Length > 0) ?? [], h => h.OnPointerDown(data));
     }
 
     /// <summary>NAME VALUE: a Slider or TMP_Dropdown; NAME R G B: the three Sliders below a colour picker.</summary>

@@ -57,7 +57,7 @@ public static class EngineLoop
         foreach (MonoBehaviour b in behaviours.ToArray().Where(b => b.live && b.started != start))
         {
             b.started = true;
-            if (Send(b, message) is IEnumerator routine && start) b.StartCoroutine(routine);
+            Send(b, message);
         }
     }
 
@@ -96,7 +96,6 @@ public static class Time
     /// <summary>The frame's scaled time; fixedDeltaTime inside FixedUpdate, as in Unity.</summary>
     public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
     public static float unscaledDeltaTime { get; private set; }
-    public static float time => (float)(inFixedStep ? fixedTimeD : timeD);
     public static int frameCount { get; private set; }
 
     internal static void Advance()
@@ -108,60 +107,42 @@ public static class Time
     }
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal readonly float seconds;
     public WaitForSeconds(float seconds) => this.seconds = seconds;
 }
 
-/// <summary>Runs at once up to the first yield, then after Update; a stack of enumerators, so a yielded IEnumerator runs nested.</summary>
-public sealed class Coroutine : YieldInstruction
+/// <summary>Runs at once up to the first yield, then after Update: the next frame, or once WaitForSeconds (scaled time) has passed.</summary>
+public sealed class Coroutine
 {
     readonly MonoBehaviour owner;
     internal readonly IEnumerator root;
-    readonly Stack<IEnumerator> stack = new();
     internal bool done;
     double resumeAt;
-    Coroutine waitFor;
     int lastFrame = -1;
 
     internal Coroutine(MonoBehaviour owner, IEnumerator routine)
     {
         this.owner = owner;
-        stack.Push(root = routine);
+        root = routine;
         owner.routines.Add(this);
         EngineLoop.coroutines.Add(this);
         Step();
     }
 
-    /// <summary>Not stepped twice in a frame; waits for WaitForSeconds (scaled time) or a yielded Coroutine.</summary>
-    internal bool Ready => !done && lastFrame != Time.frameCount && Time.timeD + 1e-6 >= resumeAt && (waitFor == null || waitFor.done);
+    /// <summary>Not stepped twice in a frame.</summary>
+    internal bool Ready => !done && lastFrame != Time.frameCount && Time.timeD + 1e-6 >= resumeAt;
 
     internal void Step()
     {
         lastFrame = Time.frameCount;
-        while (!done)
-        {
-            IEnumerator e = stack.Peek();
-            bool more;
-            try { more = e.MoveNext(); }
-            catch (Exception ex) { Console.WriteLine(ex); Stop(); return; }
-            if (done) return;
-            if (!more)
-            {
-                stack.Pop();
-                if (stack.Count == 0) Stop();
-            }
-            else if (e.Current is IEnumerator nested) stack.Push(nested);
-            else
-            {
-                resumeAt = e.Current is WaitForSeconds wait ? Time.timeD + wait.seconds : 0;
-                waitFor = e.Current as Coroutine;
-                return;
-            }
-        }
+        bool more;
+        try { more = root.MoveNext(); }
+        catch (Exception ex) { Console.WriteLine(ex); Stop(); return; }
+        if (done) return;
+        if (!more) Stop();
+        else resumeAt = root.Current is WaitForSeconds wait ? Time.timeD + wait.seconds : 0;
     }
 
     internal void Stop() { done = true; owner.routines.Remove(this); }

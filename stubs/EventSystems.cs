@@ -11,8 +11,6 @@ public interface IEventSystemHandler { }
 public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
 public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
 public class EventSystem : MonoBehaviour { }
 
@@ -26,10 +24,10 @@ public class PointerEventData : BaseEventData
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 }
 
-public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+public enum EventTriggerType { PointerEnter }
 
-/// <summary>Invokes the callbacks of its entries for the pointer events it receives.</summary>
-public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+/// <summary>Invokes the callbacks of its entries for the pointer events it receives (only PointerEnter here).</summary>
+public class EventTrigger : MonoBehaviour, IPointerEnterHandler
 {
     [Serializable]
     public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -37,7 +35,7 @@ public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     [Serializable]
     public class Entry
     {
-        public EventTriggerType eventID = EventTriggerType.PointerClick;
+        public EventTriggerType eventID;
         public TriggerEvent callback = new();
     }
 
@@ -46,8 +44,4 @@ public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     void Execute(EventTriggerType id, BaseEventData eventData) => triggers.Where(e => e.eventID == id).ToList().ForEach(e => e.callback?.Invoke(eventData));
 
     public void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
-    public void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
-    public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-    public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-    public void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
 }

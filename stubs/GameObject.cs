@@ -49,12 +49,8 @@ public sealed class GameObject : Object
 
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-    /// <summary>Adds [RequireComponent] types first; adding a RectTransform replaces the Transform.</summary>
     public Component AddComponent(Type type)
     {
-        foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-            if (!components.Any(r.m_Type0.IsInstanceOfType)) AddComponent(r.m_Type0);
-        if (type == typeof(RectTransform)) return transform as RectTransform ?? Transform.ToRect(transform);
         Component c = Attach((Component)New(type));
         (c as MonoBehaviour)?.Sync();
         return c;

@@ -50,7 +50,6 @@ public class Object
         GameObject.all.Where(g => !g.destroyed && (includeInactive || g.activeInHierarchy))
             .SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>().ToArray();
 
-    public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null, default);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, null, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, position, rotation);
 
@@ -58,14 +57,7 @@ public class Object
     {
         if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
         var map = new Dictionary<Object, Object>();
-        GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-        if (source is null)
-        {
-            var copy = (Object)New(original.GetType());
-            CopyFields(original, copy, map, 0);
-            copy.name = original.name + "(Clone)";
-            return (T)copy;
-        }
+        GameObject source = original as GameObject ?? (original as Component).gameObject;
         GameObject root = GameObject.CloneTree(source, map);
         root.name = source.name + "(Clone)";
         foreach (var pair in map.Where(p => p.Key is Component)) CopyFields(pair.Key, pair.Value, map, 0);
@@ -75,11 +67,6 @@ public class Object
         {
             t.position = p;
             t.rotation = rotation;
-        }
-        else if (parent is null)
-        {
-            t.localPosition = source.transform.position;
-            t.localRotation = source.transform.rotation;
         }
         root.Refresh();
         return (T)map[original];

@@ -20,11 +20,9 @@ namespace UnityEngine
         public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
+    /// <summary>The game reads nothing of a collision but that it happened.</summary>
     public class Collision
     {
-        public Collider collider;
-        public Vector3 relativeVelocity;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics

@@ -14,26 +14,13 @@ public class Mesh : Object
     Color[] m_Colors = new Color[0];
     int[] m_Triangles = new int[0];
 
-    public Bounds bounds { get; private set; }
     public Vector3[] vertices { get => Copy(m_Vertices); set => m_Vertices = Copy(value); }
     public Color[] colors { get => Copy(m_Colors); set => m_Colors = Copy(value); }
 
-    /// <summary>Setting the triangles recalculates the bounds, as in Unity.</summary>
-    public int[] triangles
-    {
-        get => Copy(m_Triangles);
-        set
-        {
-            m_Triangles = Copy(value);
-            Vector3 lo = m_Vertices.Length > 0 ? m_Vertices[0] : Vector3.zero, hi = lo;
-            foreach (Vector3 v in m_Vertices)
-            {
-                lo = new Vector3(Math.Min(lo.x, v.x), Math.Min(lo.y, v.y), Math.Min(lo.z, v.z));
-                hi = new Vector3(Math.Max(hi.x, v.x), Math.Max(hi.y, v.y), Math.Max(hi.z, v.z));
-            }
-            bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
-        }
-    }
+    /// <summary>Stand-in extra: counts the settings of the triangles, so a MeshCollider sees the mesh change.</summary>
+    internal int version;
+
+    public int[] triangles { get => Copy(m_Triangles); set => (m_Triangles, version) = (Copy(value), version + 1); }
 
     /// <summary>Normals are not kept: nothing reads them.</summary>
     public void RecalculateNormals()

@@ -16,7 +16,6 @@ namespace UnityEngine
         public float mass = 1f;
         public Vector3 velocity;
         public bool isKinematic;
-        public bool useGravity = true;
         public RigidbodyInterpolation interpolation;
 
         Vector3 acceleration, velocityChange;
@@ -42,7 +41,7 @@ namespace UnityEngine
             }
             velocity += acceleration * dt + velocityChange;
             acceleration = velocityChange = zero;
-            if (useGravity) velocity += Physics.gravity * dt;
+            velocity += Physics.gravity * dt;
             Vector3 move = velocity * dt, position = transform.position, min = position, max = position;
 
             // Own colliders make the shape; every other solid collider near the move is an obstacle.
@@ -66,7 +65,8 @@ namespace UnityEngine
 
             // Move, stopping a skin before the first obstacle, then spend the rest of the step
             // sliding along it with the velocity left after the impact and friction.
-            Dictionary<Collider, Vector3> touched = new Dictionary<Collider, Vector3>(), normals = new Dictionary<Collider, Vector3>();
+            HashSet<Collider> touched = new HashSet<Collider>();
+            Dictionary<Collider, Vector3> normals = new Dictionary<Collider, Vector3>();
             float time = dt;
             for (int i = 0; i < 4 && move.magnitude > 1e-6f; i++)
             {
@@ -80,7 +80,7 @@ namespace UnityEngine
                 Vector3 n = hit.normal;
                 float travel = Math.Clamp(hit.distance - Skin / Math.Max(-Vector3.Dot(direction, n), 1e-3f), 0f, length);
                 position += direction * travel;
-                touched.TryAdd(hit.collider, (hit.rigidbody ? hit.rigidbody.velocity : zero) - velocity);
+                touched.Add(hit.collider);
                 normals[hit.collider] = n;
                 float into = Vector3.Dot(velocity, n);
                 if (into < 0f)
@@ -101,13 +101,12 @@ namespace UnityEngine
             }
             Dictionary<Collider, Vector3> previous = contacts;
             contacts = normals;
-            foreach (var (c, relative) in touched.Where(t => !previous.ContainsKey(t.Key)))
+            foreach (Collider c in touched.Where(t => !previous.ContainsKey(t)))
             {
-                gameObject.SendMessage("OnCollisionEnter", new Collision { collider = c, relativeVelocity = relative });
+                gameObject.SendMessage("OnCollisionEnter", new Collision());
                 if (own)
                 {
-                    (c.attachedRigidbody ? c.attachedRigidbody.gameObject : c.gameObject).SendMessage("OnCollisionEnter",
-                        new Collision { collider = own, relativeVelocity = -relative });
+                    (c.attachedRigidbody ? c.attachedRigidbody.gameObject : c.gameObject).SendMessage("OnCollisionEnter", new Collision());
                 }
             }
         }

@@ -80,17 +80,4 @@ public class Transform : Component
     }
 
     static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
-
-    /// <summary>Replaces a GameObject's Transform by a RectTransform in place (AddComponent&lt;RectTransform&gt;).</summary>
-    internal static RectTransform ToRect(Transform old)
-    {
-        var rt = new RectTransform { gameObject = old.gameObject, lr = old.lr, ls = old.ls, parentField = old.parentField };
-        if (old.parentField is Transform p) p.children[p.children.IndexOf(old)] = rt;
-        rt.children.AddRange(old.children);
-        rt.children.ForEach(child => child.parentField = rt);
-        rt.localPosition = old.lp;
-        old.gameObject.components[0] = old.gameObject.transform = rt;
-        old.destroyed = true;
-        return rt;
-    }
 }

@@ -6,7 +6,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI;
 
-[RequireComponent(typeof(RectTransform))]
 public abstract class Graphic : MonoBehaviour
 {
     public Color color = Color.white;
@@ -22,7 +21,7 @@ public class Image : MaskableGraphic
 {
 }
 
-/// <summary>A value between minValue and maxValue.</summary>
+/// <summary>A value between 0 and maxValue.</summary>
 public class Slider : MonoBehaviour
 {
     [Serializable]
@@ -30,10 +29,9 @@ public class Slider : MonoBehaviour
     {
     }
 
-    float m_MinValue, m_MaxValue = 1f, m_Value;
+    float m_MaxValue = 1f, m_Value;
     public SliderEvent onValueChanged = new();
 
-    public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
     public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
 
     /// <summary>Setting clamps and calls onValueChanged if the value changed.</summary>
@@ -43,7 +41,7 @@ public class Slider : MonoBehaviour
 
     void Set(float input, bool notify)
     {
-        float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+        float v = Mathf.Clamp(input, 0f, m_MaxValue);
         if (v == m_Value) return;
         m_Value = v;
         if (notify) onValueChanged.Invoke(v);
