@@ -10,6 +10,7 @@ using UnityEngine.InputSystem;
 public class MenuController : MonoBehaviour
 {
     PlayerControls ownControls; // before any player exists
+    InputManager shownInput;
 
     InputManager MenuInput
     {
@@ -31,9 +32,22 @@ public class MenuController : MonoBehaviour
         return action;
     }
 
+    /// <summary>When another player opens the menu, the rebind buttons show that player's keys.</summary>
+    void Update()
+    {
+        if (MenuInput != shownInput)
+        {
+            shownInput = MenuInput;
+            foreach (RebindButton rebindButton in GetComponentsInChildren<RebindButton>())
+            {
+                rebindButton.text.text = GetInputKeybind(rebindButton.inputBinding);
+            }
+        }
+    }
+
     public string GetInputKeybind(RebindButton.InputBindings binding) => FindAction(binding, out int bindingIndex).GetBindingDisplayString(bindingIndex);
 
-    /// <summary>The next press becomes the binding (callback gets its text); Escape cancels (null).</summary>
+    /// <summary>The next press (a 2D control moved, for a Vector2 action's own binding) becomes the binding (callback gets its text); Escape cancels (null).</summary>
     public void RemapInput(RebindButton.InputBindings binding, Action<string> callback)
     {
         PlayerControls controls = Controls;

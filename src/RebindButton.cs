@@ -53,12 +53,11 @@ public class RebindButton : MonoBehaviour
     // Resume button events after the rebind is complete.
     private void OnInputActionBound(string input)
     {
-        // On null the button stays ignoring events, so it remains unusable until a later bind
-        // succeeds.
+        // On null (a cancel) the text keeps the old key.
         if (input != null)
         {
             text.text = input;
-            button.ignoreEvents = false;
         }
+        button.ignoreEvents = false;
     }
 }

@@ -27,15 +27,16 @@ public class RebindTests
     }
 
     [Fact]
-    public void EscapeCancelsTheRebindLeavingTheMenuOpenAndTheButtonIgnoringClicks()
+    public void EscapeCancelsTheRebindLeavingTheMenuOpenAndTheButtonTakingTheNextClick()
     {
         // Escape is also the Menu action: cancelling must not close the menu. The cancelled
-        // button hands null and stays ignoring events, so the second click starts no rebind.
-        var (output, y, _) = Run("click Rebind Jump", "press Keyboard/escape", "look Crosshair",
+        // button keeps its text, and its second click rebinds.
+        var (output, y, _) = Run("click Rebind Jump", "press Keyboard/escape", "look Crosshair", "look Rebind Jump Text",
             "click Rebind Jump", "press Keyboard/k", "look Rebind Jump Text",
-            "press Keyboard/escape", "wait 30", "look Player Body", "press Keyboard/space", "wait 5", "look Player Body");
+            "press Keyboard/escape", "wait 30", "look Player Body", "press Keyboard/k", "wait 5", "look Player Body");
         Assert.Contains("Crosshair (960.00, 540.00, 0.00) inactive", output);
         Assert.Contains("text \"Space\"", output);
+        Assert.Contains("text \"K\"", output);
         Assert.True(y[1] > y[0] + 0.2f);
     }
 
@@ -49,5 +50,19 @@ public class RebindTests
         Assert.Contains("text \"K\"", output);
         Assert.Equal(0f, z[0]);
         Assert.True(z[1] > 1f);
+    }
+
+    [Fact]
+    public void TheMenuShowsItsOpenersKeysAndAStickBindingTakesOnlyAMovedStick()
+    {
+        // Player 2 (Gamepad1) opens the menu and rebinds Movement's stick: a button is ignored, the
+        // moved right stick binds. Player 1 then opens it and sees their own key.
+        string output = Host.Run("wait 30", "click Start", "click Play", "click Two Players", "press Keyboard/space", "press Gamepad1/buttonSouth",
+            "wait 200", "press Gamepad1/start", "look Rebind Movement Text", "click Rebind Movement", "press Gamepad1/buttonNorth",
+            "move Gamepad1/rightStick 0 1", "look Rebind Movement Text", "press Gamepad1/start", "wait 60", "press Keyboard/escape",
+            "look Rebind Movement Text", "press Keyboard/escape", "wait 60", "hold Gamepad1/rightStick/y", "wait 20", "release Gamepad1/rightStick/y",
+            "look Floating World Origin");
+        Assert.Equal(new[] { "Left Stick", "Right Stick", "W" }, Regex.Matches(output, "Rebind Movement Text .* text \"(.*)\"").Select(m => m.Groups[1].Value));
+        Assert.True(Regex.Matches(output, @"Player Body \(\S+, \S+, (\S+)\)").Select(m => float.Parse(m.Groups[1].Value)).Last() > 1f);
     }
 }

@@ -232,7 +232,8 @@ public static class InputActionRebindingExtensions
         return InputSystem.Resolve(path).FirstOrDefault()?.displayName ?? path.Split('/').Last();
     }
 
-    /// <summary>The next button pressed on a device the action hears overrides the binding.</summary>
+    /// <summary>The next button pressed on a device the action hears overrides the binding; for a Vector2 action's
+    /// own binding (not a composite's part), the next 2D control moved from zero.</summary>
     public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex) => new() { action = action, bindingIndex = bindingIndex };
 
     public sealed class RebindingOperation : IDisposable
@@ -258,17 +259,18 @@ public static class InputActionRebindingExtensions
         static bool Matches(string path, InputControl control) =>
             InputSystem.Resolve(path).Any(c => c == control || c == control.parent || c == control.device);
 
-        internal void OnPress(List<ButtonControl> pressed)
+        internal void OnPress(List<InputControl> used)
         {
-            ButtonControl button = pressed.FirstOrDefault(b => Matches(cancelPath, b) || action.HeardDevices.Contains(b.device));
-            if (button == null) return;
+            bool vector = action.expectedControlType == "Vector2" && !action.bindingList[bindingIndex].isPartOfComposite;
+            InputControl control = used.FirstOrDefault(c => Matches(cancelPath, c) || action.HeardDevices.Contains(c.device) && c is Vector2Control == vector);
+            if (control == null) return;
             InputSystem.rebinds.Remove(this);
-            if (Matches(cancelPath, button))
+            if (Matches(cancelPath, control))
             {
                 onCancel?.Invoke(this);
                 return;
             }
-            action.bindingList[bindingIndex].overridePath = button.path;
+            action.bindingList[bindingIndex].overridePath = control.path;
             onComplete?.Invoke(this);
         }
     }

@@ -117,7 +117,9 @@ namespace UnityEngine.InputSystem
             }
             queue.Clear();
             List<ButtonControl> pressed = axes.OfType<ButtonControl>().Where(b => b.wasPressedThisFrame).ToList();
-            rebinds.ToList().ForEach(rebind => rebind.OnPress(pressed));
+            List<InputControl> used = pressed.Concat<InputControl>(devices.SelectMany(d => d.allControls).OfType<Vector2Control>()
+                .Where(v => v.ReadValue() != Vector2.zero && v.x.previous == 0f && v.y.previous == 0f)).ToList();
+            rebinds.ToList().ForEach(rebind => rebind.OnPress(used));
             InputUser.OnPress(pressed);
             foreach (InputAction action in enabledActions.ToList().Where(a => a.enabled)) action.Evaluate();
         }
