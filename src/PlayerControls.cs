@@ -1,12 +1,10 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Utilities;
 using CallbackAction = System.Action<UnityEngine.InputSystem.InputAction.CallbackContext>;
 
 /// <summary>The class Unity generates from the PlayerControls input actions (one map, Player).</summary>
-public class PlayerControls : IInputActionCollection2, IDisposable
+public class PlayerControls : IInputActionCollection, IDisposable
 {
     public InputActionAsset asset { get; }
 
@@ -61,12 +59,8 @@ public class PlayerControls : IInputActionCollection2, IDisposable
     public void Dispose() => UnityEngine.Object.Destroy(asset);
 
     public ReadOnlyArray<InputDevice>? devices { get => asset.devices; set => asset.devices = value; }
-    public bool Contains(InputAction action) => asset.Contains(action);
-    public IEnumerator<InputAction> GetEnumerator() => asset.GetEnumerator();
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     public void Enable() => asset.Enable();
     public void Disable() => asset.Disable();
-    public IEnumerable<InputBinding> bindings => asset.bindings;
     public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) => asset.FindAction(actionNameOrId, throwIfNotFound);
 
     // Player

@@ -16,7 +16,7 @@ namespace UnityEngine;
 
 /// <summary>
 /// wait N | press/hold/release DEVICE/CONTROL | move DEVICE/CONTROL X Y | click NAME | hover NAME |
-/// set NAME VALUE (or R G B) | look [NAME]. '#' lines and blank lines are skipped.
+/// set NAME VALUE (or R G B) | look [NAME]. Blank lines are skipped.
 /// </summary>
 public static class Commands
 {
@@ -31,7 +31,7 @@ public static class Commands
     public static bool Run(string line)
     {
         string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0].StartsWith('#')) return true;
+        if (words.Length == 0) return true;
         string rest = words.Length > 1 ? string.Join(" ", words.Skip(1)) : null;
         return words[0] switch
         {
@@ -71,12 +71,12 @@ public static class Commands
         ? Queue(control, new Vector2(command == "release" ? 0f : 1f, 0f)) && (command != "press" || Queue(control, Vector2.zero))
         : Error($"'{path}' is not a button of Keyboard, Mouse, Gamepad or Gamepad1 (e.g. Keyboard/space)");
 
-    /// <summary>The control takes the value for one frame (a mouse position stays).</summary>
+    /// <summary>The control takes the value for one frame.</summary>
     static bool Move(string[] words)
     {
         if (words.Length != 4 || !TryFloat(words[2], out float x) || !TryFloat(words[3], out float y)) return Error("usage: move DEVICE/CONTROL X Y");
         if (Control(words[1]) is not Vector2Control control) return Error($"'{words[1]}' is not a 2D control (e.g. Mouse/delta, Mouse/scroll, Gamepad/leftStick)");
-        return Queue(control, new Vector2(x, y)) && (control.name == "position" || Queue(control, Vector2.zero, 0));
+        return Queue(control, new Vector2(x, y)) && Queue(control, Vector2.zero, 0);
     }
 
     static bool TryFloat(string text, out float value) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);

@@ -2,7 +2,6 @@
 // their bindings, callbacks and interactive rebinding. Leaves out interactions, processors, control
 // schemes, pass-through actions, composites other than 2DVector, saved overrides and rebinding options.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -16,18 +15,11 @@ public enum InputActionType { Value, Button }
 
 public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
-public interface IInputActionCollection : IEnumerable<InputAction>
+public interface IInputActionCollection
 {
     ReadOnlyArray<InputDevice>? devices { get; set; }
-    bool Contains(InputAction action);
     void Enable();
     void Disable();
-}
-
-public interface IInputActionCollection2 : IInputActionCollection
-{
-    IEnumerable<InputBinding> bindings { get; }
-    InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false);
 }
 
 public struct InputBinding
@@ -37,14 +29,12 @@ public struct InputBinding
     public string effectivePath => overridePath ?? path;
 }
 
-public class InputActionAsset : ScriptableObject, IInputActionCollection2
+public class InputActionAsset : ScriptableObject, IInputActionCollection
 {
     readonly List<InputActionMap> maps = new();
 
     /// <summary>The devices this asset's actions hear; null hears every device.</summary>
     public ReadOnlyArray<InputDevice>? devices { get; set; }
-
-    public IEnumerable<InputBinding> bindings => this.SelectMany(a => a.bindingList);
 
     public static InputActionAsset FromJson(string json)
     {
@@ -76,14 +66,11 @@ public class InputActionAsset : ScriptableObject, IInputActionCollection2
         Found(maps.Find(m => InputSystem.Same(m.name, nameOrId)), throwIfNotFound, nameOrId);
 
     public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) => Found(
-        this.FirstOrDefault(a => InputSystem.Same(a.name, actionNameOrId) || InputSystem.Same(a.actionMap.name + "/" + a.name, actionNameOrId)),
+        maps.SelectMany(m => m.actionList).FirstOrDefault(a => InputSystem.Same(a.name, actionNameOrId) || InputSystem.Same(a.actionMap.name + "/" + a.name, actionNameOrId)),
         throwIfNotFound, actionNameOrId);
 
-    public bool Contains(InputAction action) => action?.actionMap.asset == this;
     public void Enable() => maps.ForEach(m => m.Enable());
     public void Disable() => maps.ForEach(m => m.Disable());
-    public IEnumerator<InputAction> GetEnumerator() => maps.SelectMany(m => m.actionList).GetEnumerator();
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
 public sealed class InputActionMap
@@ -108,7 +95,6 @@ public sealed class InputAction
     internal InputBinding[] bindingList;
     Vector2 value;
     bool isVector;
-    InputControl activeControl;
     InputActionPhase phase;
 
     public string name { get; internal set; }
@@ -131,7 +117,7 @@ public sealed class InputAction
         enabled = true;
         phase = InputActionPhase.Waiting;
         value = Vector2.zero;
-        if (type == InputActionType.Button) (value, isVector, activeControl) = Sample();
+        if (type == InputActionType.Button) (value, isVector) = Sample();
         InputSystem.enabledActions.Add(this);
     }
 
@@ -153,25 +139,24 @@ public sealed class InputAction
     internal IEnumerable<InputDevice> HeardDevices => (IEnumerable<InputDevice>)actionMap.asset.devices ?? InputSystem.devices;
 
     /// <summary>The strongest value among the bindings on the devices the asset hears.</summary>
-    (Vector2 value, bool vector, InputControl control) Sample()
+    (Vector2 value, bool vector) Sample()
     {
         List<InputDevice> heard = HeardDevices.ToList();
         return Enumerable.Range(0, bindingList.Length).Where(i => !bindingList[i].isPartOfComposite)
             .SelectMany(i => bindingList[i].isComposite ? new[] { Composite(i, heard) } : InputSystem.Resolve(bindingList[i].effectivePath, heard).Select(Read))
-            .Where(c => c.value.magnitude > 0f).DefaultIfEmpty((Vector2.zero, expectedControlType == "Vector2", null)).MaxBy(c => c.value.magnitude);
+            .Where(c => c.value.magnitude > 0f).DefaultIfEmpty((value: Vector2.zero, vector: expectedControlType == "Vector2")).MaxBy(c => c.value.magnitude);
     }
 
-    static (Vector2 value, bool vector, InputControl control) Read(InputControl control) =>
-        control.Value is Vector2 v ? (v, true, control) : (new Vector2((float)control.Value, 0f), false, control);
+    static (Vector2 value, bool vector) Read(InputControl control) =>
+        control.Value is Vector2 v ? (v, true) : (new Vector2((float)control.Value, 0f), false);
 
     /// <summary>A 2DVector composite: (right - left, up - down), normalized as Unity's default mode.</summary>
-    (Vector2 value, bool vector, InputControl control) Composite(int index, List<InputDevice> heard)
+    (Vector2 value, bool vector) Composite(int index, List<InputDevice> heard)
     {
         var parts = bindingList.Skip(index + 1).TakeWhile(b => b.isPartOfComposite).SelectMany(b => InputSystem.Resolve(b.effectivePath, heard)
-            .Select(c => (name: b.name?.ToLowerInvariant(), control: c, value: c.Value is float f ? f : 0f))).ToList();
+            .Select(c => (name: b.name?.ToLowerInvariant(), value: c.Value is float f ? f : 0f))).ToList();
         float Part(string name) => parts.Where(p => p.name == name).Select(p => p.value).Append(0f).Max();
-        return (new Vector2(Part("right") - Part("left"), Part("up") - Part("down")).normalized, true,
-            parts.Where(p => p.value > 0f).DefaultIfEmpty().MaxBy(p => p.value).control);
+        return (new Vector2(Part("right") - Part("left"), Part("up") - Part("down")).normalized, true);
     }
 
     bool Active(Vector2 v) => type == InputActionType.Button ? v.x * v.x + v.y * v.y >= 0.25f : v.x != 0f || v.y != 0f;
@@ -185,8 +170,7 @@ public sealed class InputAction
             return;
         }
         Vector2 old = value;
-        (value, isVector, InputControl control) = Sample();
-        activeControl = control ?? activeControl;
+        (value, isVector) = Sample();
         bool active = Active(value), wasActive = Active(old);
         if (active && !wasActive) Fire(started, InputActionPhase.Started);
         if (active && (!wasActive || type == InputActionType.Value && (old.x != value.x || old.y != value.y))) Fire(performed, InputActionPhase.Performed);
@@ -200,15 +184,13 @@ public sealed class InputAction
     void Fire(Action<CallbackContext> callback, InputActionPhase newPhase)
     {
         phase = newPhase;
-        callback?.Invoke(new CallbackContext { action = this, control = activeControl, phase = newPhase, value = Boxed });
+        callback?.Invoke(new CallbackContext { phase = newPhase, value = Boxed });
     }
 
     public struct CallbackContext
     {
         internal object value;
 
-        public InputAction action { get; internal set; }
-        public InputControl control { get; internal set; }
         public InputActionPhase phase { get; internal set; }
         public bool started => phase == InputActionPhase.Started;
         public bool performed => phase == InputActionPhase.Performed;
@@ -220,15 +202,10 @@ public sealed class InputAction
 
 public static class InputActionRebindingExtensions
 {
-    static readonly string[] partOrder = { "up", "left", "down", "right" };
-
-    /// <summary>The control's display name ("Space"); a 2DVector composite's parts in Unity's order ("W/A/S/D").</summary>
+    /// <summary>The control's display name ("Space"); composites are not shown here.</summary>
     public static string GetBindingDisplayString(this InputAction action, int bindingIndex)
     {
-        InputBinding[] bindings = action.bindingList;
-        if (bindings[bindingIndex].isComposite) return string.Join("/", Enumerable.Range(bindingIndex + 1, bindings.Length - bindingIndex - 1).TakeWhile(i => bindings[i].isPartOfComposite)
-                .OrderBy(i => Array.IndexOf(partOrder, bindings[i].name?.ToLowerInvariant())).Select(i => action.GetBindingDisplayString(i)));
-        string path = bindings[bindingIndex].effectivePath ?? "";
+        string path = action.bindingList[bindingIndex].effectivePath ?? "";
         return InputSystem.Resolve(path).FirstOrDefault()?.displayName ?? path.Split('/').Last();
     }
 

@@ -72,7 +72,7 @@ namespace UnityEngine.InputSystem
         internal Mouse() : base("Mouse", "Mouse")
         {
             Add<ButtonControl>("leftButton,rightButton,middleButton");
-            Add<Vector2Control>("delta,scroll,position");
+            Add<Vector2Control>("delta,scroll");
         }
     }
 
