@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>An airship part: carried before the camera, turned with the secondary interact, placed on an airship.</summary>
-public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipPart, IVolatileRigidbody
+public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipPart
 {
     public Renderer[] renderers;
     public string title;
@@ -10,7 +10,6 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
 
     public Vector3 holdPosition = new Vector3(0f, 0f, 3f);
     public float placeOffset = 0.5f;
-    public event Action<Rigidbody> OnRigidbodyChanged;
 
     public AirshipGroup AirshipGroup { get; private set; }
 
@@ -40,8 +39,6 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
         SetCollidersEnabled(false);
         transform.SetParent(playerInteract.cameraTransform);
         transform.localPosition = holdPosition;
-        // A held part has no body, which ends grapples and inspections of it.
-        OnRigidbodyChanged?.Invoke(null);
         return true;
     }
 
@@ -149,7 +146,6 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
         {
             ProceduralIslands.cleanupList.Add(gameObject);
         }
-        OnRigidbodyChanged?.Invoke(group.GetComponent<Rigidbody>());
     }
 
     void OnDestroy()

@@ -111,7 +111,7 @@ public class GrapplingHook : MonoBehaviour, IRope
             {
                 attachedRigidbodyInterpolateMode = attachedRigidbody.interpolation;
                 attachedRigidbody.interpolation = RigidbodyInterpolation.Interpolate;
-                attachedVolatileRigidbody = hit.collider.GetComponent<IVolatileRigidbody>();
+                attachedVolatileRigidbody = attachedRigidbody.GetComponent<IVolatileRigidbody>();
                 if (attachedVolatileRigidbody != null)
                 {
                     attachedVolatileRigidbody.OnRigidbodyChanged += OnAttachedRigidbodyChanged;
@@ -130,6 +130,10 @@ public class GrapplingHook : MonoBehaviour, IRope
             // Initial rope length is the distance at hook time, so the player is not pulled on
             // attach.
             ropeLength = Vector3.Distance(HookPosition, transform.localPosition);
+            // The rope starts as the straight line from the player to the hook.
+            rope.startPosition = transform.localPosition;
+            rope.endPosition = HookPosition;
+            rope.Setup();
             rope.SetSegmentLength(ropeLength);
 
             rope.lineRenderer.enabled = true;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// An object whose carrying Rigidbody can change (a part joining or leaving an airship); null when it has none.
+/// An object whose Rigidbody can change (an airship destroyed); null when it has none.
 /// </summary>
 public interface IVolatileRigidbody
 {

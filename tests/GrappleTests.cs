@@ -23,6 +23,8 @@ public class GrappleTests
         string[] looks = Play("hold Keyboard/w;wait 40;release Keyboard/w;wait 30;move Mouse/delta 0 -800;press Keyboard/q;look Player Body;"
             + string.Concat(Enumerable.Repeat("move Mouse/scroll 0 1;", 10)) + "hold Keyboard/s;wait 60;release Keyboard/s;look Player Body;press Keyboard/q;look Player Body");
         Assert.Contains("(-0.04, 1.60, 6.03)]", looks[1]);
+        // The rope starts as the straight line to the hook: its middle point is halfway.
+        Assert.Contains("(-0.04, 2.28, 4.54)", looks[1]);
         Assert.Equal(3.28, Span(looks[1]), 0.01);
         // Reeled in past the minimum length of 2, then walking away is held at it.
         Assert.InRange(Span(looks[2]), 1.95, 2.1);
@@ -42,7 +44,8 @@ public class GrappleTests
     [Fact]
     public void CollectingTheHookedPartEndsTheGrapple()
     {
-        string[] looks = Play("hold Keyboard/w;wait 40;release Keyboard/w;wait 30;press Keyboard/q;look Player Body;press Mouse/leftButton;look Player Body");
+        // The spawner's balloon placed on the ground is an airship of its own, which taking it destroys.
+        string[] looks = Play("wait 80;press Mouse/leftButton;move Mouse/delta 1200 -500;press Mouse/leftButton;press Keyboard/q;look Player Body;press Mouse/leftButton;look Player Body");
         Assert.Contains("line [", looks[1]);
         Assert.Contains("Balloon", looks[2]);
         Assert.DoesNotContain("line", looks[2]);
