@@ -76,7 +76,8 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
         Color target = playerInteract.RaycastFromCamera(out RaycastHit _) ? playerInteract.previewColorClear : playerInteract.previewColorObstructed;
         playerInteract.SetPreviewColor(Color.Lerp(playerInteract.previewMaterialColor, target, playerInteract.previewColorLerpSpeed * Time.deltaTime));
 
-        if (!playerInteract.input.SecondaryInteract)
+        // Turning waits while interaction is locked (pause menu, death), as the other interactions do.
+        if (!playerInteract.input.SecondaryInteract || playerInteract.InteractionLockRequests > 0)
         {
             SetRotating(false);
             return;
@@ -152,6 +153,11 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
     {
         ProceduralIslands.cleanupList.Remove(gameObject);
         LeaveAirship();
+        // Cleaned up in a player's hands (after a fall): no longer held, so death drops nothing.
+        if (playerInteract)
+        {
+            playerInteract.currentCollectable = null;
+        }
     }
 
     public string GetTitleText() => title;

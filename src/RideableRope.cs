@@ -7,6 +7,7 @@ public class RideableRope : MonoBehaviour, IRope, IInspectable
     public float length;
 
     PlayerInteract rider;
+    float rideLength;
 
     public VertletRope GetRope() => rope;
     public void ResetupRope() => rope.Setup();
@@ -21,6 +22,8 @@ public class RideableRope : MonoBehaviour, IRope, IInspectable
     {
         rider = playerInteract;
         rider.InteractionLockRequests += 1;
+        // As GrapplingHook: a grab from beyond the rope's length rides at the grab distance, not flung in.
+        rideLength = Mathf.Max(length, Vector3.Distance(rider.transform.position, transform.position));
     }
 
     public void EndInteract(PlayerInteract playerInteract)
@@ -41,9 +44,9 @@ public class RideableRope : MonoBehaviour, IRope, IInspectable
             Vector3 position = rider.transform.position - FloatingWorldOrigin.origin.position;
             Vector3 step = body.velocity * Time.fixedDeltaTime;
             Vector3 predicted = position + step;
-            if (Vector3.Distance(predicted, anchor) > length)
+            if (Vector3.Distance(predicted, anchor) > rideLength)
             {
-                body.AddForce(((predicted - anchor).normalized * length + anchor - position - step) / Time.fixedDeltaTime, ForceMode.VelocityChange);
+                body.AddForce(((predicted - anchor).normalized * rideLength + anchor - position - step) / Time.fixedDeltaTime, ForceMode.VelocityChange);
             }
             rope.endPosition = position;
         }

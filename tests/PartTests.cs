@@ -33,14 +33,16 @@ public class PartTests
     public void APartNeedsASurfaceAndTurnsWhileTheViewStaysStill()
     {
         string output = Play("press Mouse/leftButton", "move Mouse/delta 0 2000", "press Mouse/leftButton", "look Hint", "look Camera",
-            "hold Keyboard/r", "move Mouse/delta 100 100", "look Camera", "release Keyboard/r",
+            "press Keyboard/escape", "hold Keyboard/r", "move Mouse/delta 100 100", "look Camera", "click Resume", "move Mouse/delta 100 100", "look Camera", "release Keyboard/r",
             "move Mouse/delta 0 -2150", "press Mouse/leftButton", "look Part Spawner(Clone)");
         // Aimed at the sky, the part stays held and a hint tells why.
         Assert.Contains("text \"Aim at a surface to place\"", output);
         string[] camera = Looks(output, "Camera");
         Assert.Contains("  Balloon", camera[0]);
-        Assert.StartsWith(camera[0].Split('\n')[0], camera[1]);
-        Assert.Contains("  Rotation Arrows", camera[1]);
+        // Turning waits while the pause menu is open, then goes on once it closes.
+        Assert.DoesNotContain("Rotation Arrows", camera[1]);
+        Assert.StartsWith(camera[0].Split('\n')[0], camera[2]);
+        Assert.Contains("  Rotation Arrows", camera[2]);
         // The arrows, still shrinking, are not what it is placed on.
         Assert.Matches(PlacedOnHull, output);
     }
@@ -49,14 +51,16 @@ public class PartTests
     public void RideTheRopeUseTheRespawnStationAndDropAPartOnDeath()
     {
         string output = Play("press Mouse/leftButton", "hold Mouse/rightButton", "move Mouse/delta 503 -60", "press Keyboard/e",
-            "release Mouse/rightButton", "move Mouse/delta -2250 0", "hold Keyboard/w", "wait 140", "release Keyboard/w", "wait 20",
-            "press Keyboard/space", "wait 3", "press Keyboard/e", "wait 2", "look Rideable Rope", "wait 60", "look Rideable Rope",
+            "release Mouse/rightButton", "move Mouse/delta -2250 0", "hold Keyboard/w", "wait 90", "release Keyboard/w", "wait 20",
+            "press Keyboard/space", "wait 3", "press Keyboard/e", "wait 2", "look Rideable Rope", "wait 60", "look Rideable Rope", "look Player Body",
             "hold Keyboard/w", "wait 700", "release Keyboard/w", "look Airship", "click Respawn At Station", "look Player Body");
         // The rope's end follows the rider, then hangs free once the landing ends the ride.
         string[] rope = Looks(output, "Rideable Rope");
         Assert.DoesNotContain("(-19.00, -8.00, 0.00)]", rope[0]);
         Assert.Contains("(-19.00, -8.00, 0.00)]", rope[1]);
+        // Grabbed 10 m from the anchor, past the rope's 8, the ride keeps that distance: the rider lands by the grab, not flung.
+        Assert.Matches(@"^Player Body \(-11\.\d\d, 2\.", Looks(output, "Player Body")[0]);
         Assert.Matches(@"\nAirship .*\n  Balloon ", output);
-        Assert.Matches(@"^Player Body \(2\.00, [\d.]+, 6\.00\)", Looks(output, "Player Body")[0]);
+        Assert.Matches(@"^Player Body \(2\.00, [\d.]+, 6\.00\)", Looks(output, "Player Body")[1]);
     }
 }
