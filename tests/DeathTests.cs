@@ -4,14 +4,10 @@ using Xunit;
 
 public class DeathTests
 {
-    static readonly string[] play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120" };
     // Turned right, the player walks off the starting island's edge and falls.
     static readonly string[] walkOff = { "move Mouse/delta 1200 0", "hold Keyboard/w", "wait 300", "release Keyboard/w" };
 
-    static string Run(string[] before, params string[] after) => Host.Run(play.Concat(before).Concat(walkOff).Concat(after).ToArray());
-
-    static float[][] Looked(string output, string name) => Regex.Matches(output, "^" + name + @" \((\S+), (\S+), (\S+)\)", RegexOptions.Multiline)
-        .Select(m => new[] { 1, 2, 3 }.Select(i => float.Parse(m.Groups[i].Value)).ToArray()).ToArray();
+    static string Run(string[] before, params string[] after) => Host.Play(before.Concat(walkOff).Concat(after).ToArray());
 
     [Fact]
     public void FallingBelowTheDeathHeightShowsTheDeathScreenAndRespawnAtStartBringsThePlayerBack()
@@ -19,7 +15,7 @@ public class DeathTests
         // The pause menu was never opened: the dead player's view stays locked.
         string output = Run(new string[0], "wait 500", "look Player Body", "look Camera", "move Mouse/delta 900 0", "move Mouse/scroll 0 3",
             "look Camera", "click Respawn At Start", "look Floating World Origin", "wait 60", "look Player Body");
-        float[][] body = Looked(output, "Player Body"), camera = Looked(output, "Camera");
+        float[][] body = Host.Positions(output, "Player Body"), camera = Host.Positions(output, "Camera");
         Assert.True(body[0][1] < -400f);
         Assert.Equal(camera[0], camera[1]);
         Assert.Contains("Death Screen (960.00, 0.00, 0.00)", output);
@@ -43,9 +39,9 @@ public class DeathTests
             "look Camera", "look Pause Canvas", "look Hull", "look Player Body", "click Respawn At Station", "look Player Body");
         Assert.Contains("Pause Menu (960.00, 540.00, 0.00)", output);
         Assert.Contains("Pause Canvas (960.00, 540.00, 0.00) inactive", output);
-        float[][] camera = Looked(output, "Camera"), body = Looked(output, "Player Body");
+        float[][] camera = Host.Positions(output, "Camera"), body = Host.Positions(output, "Player Body");
         Assert.Equal(camera[0], camera[1]);
-        Assert.True(Looked(output, "Hull")[0][1] < body[0][1] - 1f);
+        Assert.True(Host.Positions(output, "Hull")[0][1] < body[0][1] - 1f);
         Assert.Contains("Respawn At Station (", output);
         Assert.Equal(new[] { 2f, 6f }, new[] { body[1][0], body[1][2] });
     }

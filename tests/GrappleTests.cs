@@ -7,7 +7,7 @@ public class GrappleTests
 {
     /// <summary>Plays single player with the commands (split at ';'); returns each "look Player Body" and what follows it.</summary>
     static string[] Play(string commands) =>
-        Host.Run(new[] { "wait 30", "click Start", "click Play", "click Single Player", "wait 120" }.Concat(commands.Split(';')).ToArray()).Split("Player Body (");
+        Host.Play(commands.Split(';')).Split("Player Body (");
 
     /// <summary>Distance from the player to the hook along the drawn rope's ends.</summary>
     static double Span(string look)

@@ -3,14 +3,12 @@ using Xunit;
 
 public class IslandTests
 {
-    static readonly string[] Play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120", "look Floating World Origin" };
-
-    static string[] Then(params string[] commands) => [.. Play, .. commands];
+    static string Then(params string[] commands) => Host.Play(["look Floating World Origin", .. commands]);
 
     [Fact]
     public void ChunksStreamAroundThePlayer()
     {
-        string[] looks = Host.Run(Then("hold Keyboard/a", "hold Keyboard/s", "wait 60", "look Floating World Origin")).Split("Floating World Origin (");
+        string[] looks = Then("hold Keyboard/a", "hold Keyboard/s", "wait 60", "look Floating World Origin").Split("Floating World Origin (");
         // The starting island and its rocks, trees and bushes come from its fixed seed.
         Assert.Contains("  Island (0, 0) (Top) (0.00, 0.00, 0.00)\n    Rock (11.70, 1.30, 4.81)", looks[1]);
         Assert.Contains("    Tree 2(Clone) (-8.99, -0.14, -17.19)", looks[1]);
@@ -36,9 +34,9 @@ public class IslandTests
     {
         // Carries the hull off the island's -x edge (chunk (-1, 0)), falls to death and drops it,
         // respawns and steps back into chunk (0, 0).
-        string output = Host.Run(Then("hold Keyboard/w", "wait 20", "release Keyboard/w", "move Mouse/delta 0 -250",
+        string output = Then("hold Keyboard/w", "wait 20", "release Keyboard/w", "move Mouse/delta 0 -250",
             "press Mouse/leftButton", "move Mouse/delta -2250 250", "hold Keyboard/w", "wait 800", "release Keyboard/w",
-            "look Airship", "click Respawn At Start", "hold Keyboard/s", "wait 60", "release Keyboard/s", "look Airship"));
+            "look Airship", "click Respawn At Start", "hold Keyboard/s", "wait 60", "release Keyboard/s", "look Airship");
         // It stays while the player's chunk is the same, then goes when it changes.
         Assert.Matches(@"Airship \(\S+ -4\d\d\.\d\d, \S+\)\n  Hull", output);
         Assert.Single(Regex.Matches(output, "error: no object named 'Airship'"));

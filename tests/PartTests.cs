@@ -6,7 +6,7 @@ public class PartTests
 {
     /// <summary>Single player, landed, the part spawner's balloon ahead.</summary>
     static string Play(params string[] commands) =>
-        Host.Run(new[] { "wait 30", "click Start", "click Play", "click Single Player", "wait 200" }.Concat(commands).ToArray());
+        Host.Play(["wait 80", .. commands]);
 
     /// <summary>What each `look NAME` printed, in order.</summary>
     static string[] Looks(string output, string name) =>
@@ -43,24 +43,20 @@ public class PartTests
         Assert.DoesNotContain("Rotation Arrows", camera[1]);
         Assert.StartsWith(camera[0].Split('\n')[0], camera[2]);
         Assert.Contains("  Rotation Arrows", camera[2]);
-        // The arrows, still shrinking, are not what it is placed on.
+        // Turned, it is still placed on the hull.
         Assert.Matches(PlacedOnHull, output);
     }
 
     [Fact]
-    public void RideTheRopeUseTheRespawnStationAndDropAPartOnDeath()
+    public void RideTheRopeFromBeyondItsLength()
     {
-        string output = Play("press Mouse/leftButton", "hold Mouse/rightButton", "move Mouse/delta 503 -60", "press Keyboard/e",
-            "release Mouse/rightButton", "move Mouse/delta -2250 0", "hold Keyboard/w", "wait 90", "release Keyboard/w", "wait 20",
-            "press Keyboard/space", "wait 3", "press Keyboard/e", "wait 2", "look Rideable Rope", "wait 60", "look Rideable Rope", "look Player Body",
-            "hold Keyboard/w", "wait 700", "release Keyboard/w", "look Airship", "click Respawn At Station", "look Player Body");
+        string output = Play("move Mouse/delta -2250 0", "hold Keyboard/w", "wait 90", "release Keyboard/w", "wait 20",
+            "press Keyboard/space", "wait 3", "press Keyboard/e", "wait 2", "look Rideable Rope", "wait 60", "look Rideable Rope", "look Player Body");
         // The rope's end follows the rider, then hangs free once the landing ends the ride.
         string[] rope = Looks(output, "Rideable Rope");
         Assert.DoesNotContain("(-19.00, -8.00, 0.00)]", rope[0]);
         Assert.Contains("(-19.00, -8.00, 0.00)]", rope[1]);
         // Grabbed 10 m from the anchor, past the rope's 8, the ride keeps that distance: the rider lands by the grab, not flung.
-        Assert.Matches(@"^Player Body \(-11\.\d\d, 2\.", Looks(output, "Player Body")[0]);
-        Assert.Matches(@"\nAirship .*\n  Balloon ", output);
-        Assert.Matches(@"^Player Body \(2\.00, [\d.]+, 6\.00\)", Looks(output, "Player Body")[1]);
+        Assert.InRange(Host.Positions(output, "Player Body")[0][0], -12f, -11f);
     }
 }

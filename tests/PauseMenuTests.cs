@@ -4,16 +4,14 @@ using Xunit;
 
 public class PauseMenuTests
 {
-    static readonly string[] play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120" };
-
     [Fact]
     public void RaisedLookSensitivityTurnsThePlayerFurtherAfterResume()
     {
-        string output = Host.Run([.. play, "move Mouse/delta 100 0", "look Camera", "press Keyboard/escape", "wait 40",
+        string output = Host.Play("move Mouse/delta 100 0", "look Camera", "press Keyboard/escape", "wait 40",
             "move Mouse/delta 100 100", "look Camera", "look Pause Canvas", "look Cursor Canvas",
-            "set Look Sensitivity 1 40", "click Resume", "wait 40", "move Mouse/delta 100 0", "look Camera"]);
+            "set Look Sensitivity 1 40", "click Resume", "wait 40", "move Mouse/delta 100 0", "look Camera");
         // The camera's x and z: 4 degrees at first, none while paused, then 20 more.
-        string[] turns = Regex.Matches(output, @"Camera \((\S+) \S+ (\S+)\)").Select(m => m.Groups[1].Value + m.Groups[2].Value).ToArray();
+        string[] turns = Host.Positions(output, "Camera").Select(p => $"{p[0]:F2},{p[2]:F2}").ToArray();
         Assert.Equal(new[] { "-0.10,-1.50", "-0.10,-1.50", "-0.61,-1.37" }, turns);
         Assert.Contains("Pause Menu (960.00, 540.00, 0.00)", output);
         // The cursor is shown and follows the mouse at the player's cursor sensitivity.
@@ -23,10 +21,10 @@ public class PauseMenuTests
     [Fact]
     public void SettingsReachTheGame()
     {
-        string output = Host.Run([.. play, "look Sun Disc", "press Keyboard/escape", "set Inner Color 1 R 1", "click Player 2", "wait 180",
+        string output = Host.Play("look Sun Disc", "press Keyboard/escape", "set Inner Color 1 R 1", "click Player 2", "wait 180",
             "hover Rope Simulation Quality", "set Rope Simulation Quality 50", "set Time Of Day 0",
             "set Resolution Width 0", "set Screen Mode 3", "set Resolution Height 2", "look",
-            "click Resume", "wait 40", "look Crosshair", "press Keyboard/escape", "click Quit", "look Crosshair"]);
+            "click Resume", "wait 40", "look Crosshair", "press Keyboard/escape", "click Quit", "look Crosshair");
         // Each choice starts where the game starts: noon, the screen's size and mode, the default cursor colours.
         Assert.Contains("Sun Disc (0.00, 100.00, ", output);
         Assert.Contains("Screen 1280 x 1440 Windowed", output);
@@ -44,8 +42,8 @@ public class PauseMenuTests
     [Fact]
     public void DoesNotOpenWhileSomeoneIsDead()
     {
-        string output = Host.Run([.. play, "hold Keyboard/a", "wait 200", "release Keyboard/a", "wait 800",
-            "press Keyboard/escape", "wait 40", "look Player Body", "look Pause Menu"]);
+        string output = Host.Play("hold Keyboard/a", "wait 200", "release Keyboard/a", "wait 800",
+            "press Keyboard/escape", "wait 40", "look Player Body", "look Pause Menu");
         Assert.Contains("You fell", output);
         Assert.Contains("Pause Menu (960.00, 1620.00, 0.00)", output);
     }

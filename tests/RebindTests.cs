@@ -4,14 +4,12 @@ using Xunit;
 
 public class RebindTests
 {
-    static readonly string[] play = { "wait 30", "click Start", "click Play", "click Single Player", "wait 120", "press Keyboard/escape" };
-
     /// <summary>Runs single player with the pause menu open, then the commands; returns the output and each looked Player Body's y and z.</summary>
     static (string output, float[] y, float[] z) Run(params string[] commands)
     {
-        string output = Host.Run(play.Concat(commands).ToArray());
-        Match[] bodies = Regex.Matches(output, @"^Player Body \(\S+, (\S+), (\S+)\)", RegexOptions.Multiline).ToArray();
-        return (output, bodies.Select(m => float.Parse(m.Groups[1].Value)).ToArray(), bodies.Select(m => float.Parse(m.Groups[2].Value)).ToArray());
+        string output = Host.Play(["press Keyboard/escape", .. commands]);
+        float[][] bodies = Host.Positions(output, "Player Body");
+        return (output, bodies.Select(b => b[1]).ToArray(), bodies.Select(b => b[2]).ToArray());
     }
 
     [Fact]
@@ -63,6 +61,6 @@ public class RebindTests
             "look Rebind Movement Text", "press Keyboard/escape", "wait 60", "hold Gamepad1/rightStick/y", "wait 20", "release Gamepad1/rightStick/y",
             "look Floating World Origin");
         Assert.Equal(new[] { "Left Stick", "Right Stick", "W" }, Regex.Matches(output, "Rebind Movement Text .* text \"(.*)\"").Select(m => m.Groups[1].Value));
-        Assert.True(Regex.Matches(output, @"Player Body \(\S+, \S+, (\S+)\)").Select(m => float.Parse(m.Groups[1].Value)).Last() > 1f);
+        Assert.True(Host.Positions(output, @"\s*Player Body").Last()[2] > 1f);
     }
 }

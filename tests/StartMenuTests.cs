@@ -8,11 +8,11 @@ public class StartMenuTests
     {
         string output = Host.Run("wait 30", "click Start", "click Play", "click Single Player", "wait 20", "look Menu Camera",
             "hold Keyboard/w", "wait 20", "release Keyboard/w", "wait 60", "look Player Body", "hold Keyboard/w", "wait 30", "look Player Body");
-        MatchCollection bodies = Regex.Matches(output, @"Player Body \(\S+, \S+, (\S+)\)");
+        float[][] bodies = Host.Positions(output, "Player Body");
         Assert.Contains("Menu Camera (", output);
         // w held while the camera flies in does nothing; once it has landed, w walks.
-        Assert.Equal("0.00", bodies[0].Groups[1].Value);
-        Assert.True(float.Parse(bodies[1].Groups[1].Value) > 0.5f);
+        Assert.Equal(0f, bodies[0][2]);
+        Assert.True(bodies[1][2] > 0.5f);
     }
 
     [Fact]
