@@ -17,6 +17,8 @@ public static class Scene
 {
     static Mesh cube;
     static Material placeholder;
+    /// <summary>OptionsMenu's default cursor colours.</summary>
+    static readonly Color innerColor = new Color(0.1472f, 0.14f, 0.98f), outerColor = new Color(0f, 0f, 0.09f, OptionsMenu.PlayerControls.cursorOuterColorAlpha);
 
     public static void Build()
     {
@@ -131,8 +133,8 @@ public static class Scene
     static Graphic Cursor(string name, Transform parent, Vector2 position)
     {
         Image cursor = UI<Image>(name, parent, position, new Vector2(48f, 48f), Vector2.zero);
-        cursor.color = new Color(0f, 0f, 0.09f, OptionsMenu.PlayerControls.cursorOuterColorAlpha);
-        UI<Image>(name + " Inner", cursor.transform, Vector2.zero, new Vector2(16f, 16f)).color = new Color(0.1472f, 0.14f, 0.98f);
+        cursor.color = outerColor;
+        UI<Image>(name + " Inner", cursor.transform, Vector2.zero, new Vector2(16f, 16f)).color = innerColor;
         return cursor;
     }
 
@@ -301,8 +303,8 @@ public static class Scene
             menu.objectRotationSensitivitySliders[i] = Slider("Object Rotation Sensitivity" + number, controls, new Vector2(-1200f, 150f), menu.SetObjectRotationSensitivity, menu.SetInfoObjectRotationSensitivity, 33f);
             Slider("Cursor Size" + number, controls, new Vector2(-1200f, 0f), menu.SetCursorSize, menu.SetInfoCursorSize, 14f);
             menu.cursorSizePreviews[i] = Cursor("Cursor Size Preview" + number, controls, new Vector2(-600f, 0f)).transform;
-            menu.cursorColorInnerPickers[i] = Picker("Inner Color" + number, controls, new Vector2(-1200f, -200f), menu.SetCursorColorInner, menu.SetInfoCursorColor, new Color(0.1472f, 0.14f, 0.98f));
-            menu.cursorColorOuterPickers[i] = Picker("Outer Color" + number, controls, new Vector2(-1200f, -400f), menu.SetCursorColorOuter, menu.SetInfoCursorColor, new Color(0f, 0f, 0.09f));
+            menu.cursorColorInnerPickers[i] = Picker("Inner Color" + number, controls, new Vector2(-1200f, -200f), menu.SetCursorColorInner, menu.SetInfoCursorColor, innerColor);
+            menu.cursorColorOuterPickers[i] = Picker("Outer Color" + number, controls, new Vector2(-1200f, -400f), menu.SetCursorColorOuter, menu.SetInfoCursorColor, outerColor);
         }
         TMP_Dropdown width = null, height = null;
         width = Dropdown("Resolution Width", panel, new Vector2(0f, 600f), i => menu.SetResolutionWidth(int.Parse(width.options[i].text)), menu.SetInfoResolution, 1, "1280", "1920", "2560", "3840");
