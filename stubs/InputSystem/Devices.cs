@@ -108,7 +108,8 @@ namespace UnityEngine.InputSystem
         /// <summary>Applies the queued changes, then feeds rebinding operations, unpaired-device listeners and actions.</summary>
         public static void Update()
         {
-            List<AxisControl> axes = devices.SelectMany(d => d.allControls).OfType<AxisControl>().ToList();
+            List<InputControl> controls = devices.SelectMany(d => d.allControls).ToList();
+            List<AxisControl> axes = controls.OfType<AxisControl>().ToList();
             axes.ForEach(axis => axis.previous = axis.value);
             foreach ((AxisControl axis, float value) in queue)
             {
@@ -117,7 +118,7 @@ namespace UnityEngine.InputSystem
             }
             queue.Clear();
             List<ButtonControl> pressed = axes.OfType<ButtonControl>().Where(b => b.wasPressedThisFrame).ToList();
-            List<InputControl> used = pressed.Concat<InputControl>(devices.SelectMany(d => d.allControls).OfType<Vector2Control>()
+            List<InputControl> used = pressed.Concat<InputControl>(controls.OfType<Vector2Control>()
                 .Where(v => v.ReadValue() != Vector2.zero && v.x.previous == 0f && v.y.previous == 0f)).ToList();
             rebinds.ToList().ForEach(rebind => rebind.OnPress(used));
             InputUser.OnPress(pressed);
