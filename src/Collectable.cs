@@ -153,10 +153,11 @@ public class Collectable : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
     {
         ProceduralIslands.cleanupList.Remove(gameObject);
         LeaveAirship();
-        // Cleaned up in a player's hands (after a fall): no longer held, so death drops nothing.
+        // Cleaned up in a player's hands (after a fall): no longer held, so death drops nothing and the turn is released.
         if (playerInteract)
         {
             playerInteract.currentCollectable = null;
+            SetRotating(false);
         }
     }
 

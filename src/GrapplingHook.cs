@@ -102,7 +102,7 @@ public class GrapplingHook : MonoBehaviour, IRope
     {
         if (successful)
         {
-            hookedObject = hit.transform;
+            hookedObject = hit.collider.transform;
 
             attachedRigidbody = hit.rigidbody;
             // The hooked body's interpolation mode is saved and set to Interpolate so the rope end
@@ -118,7 +118,7 @@ public class GrapplingHook : MonoBehaviour, IRope
                 }
             }
 
-            attachedExtractable = hookedObject.GetComponent<Extractable>();
+            attachedExtractable = hookedObject.GetComponentInParent<Extractable>();
             if (attachedExtractable)
             {
                 attachedExtractable.OnDestroyed += EndGrapple;

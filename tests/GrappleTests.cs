@@ -34,20 +34,21 @@ public class GrappleTests
     [Fact]
     public void HookedTreeHoldsThePlayerUntilPulledLoose()
     {
-        string[] looks = Play("move Mouse/delta 1690 -650;hold Keyboard/w;wait 110;release Keyboard/w;wait 30;press Keyboard/q;look Player Body;"
-            + "hold Keyboard/s;wait 170;release Keyboard/s;look Player Body;look Floating World Origin");
-        // Hooked by its leaves; the tree's body is what the rope pulls.
-        Assert.InRange(Span(looks[2]), Span(looks[1]), Span(looks[1]) + 0.2);
+        // Hooked by its leaves (a child collider) and reeled in: the player hangs below them and the tree's body is what the rope pulls.
+        string[] looks = Play("move Mouse/delta 1690 -650;hold Keyboard/w;wait 110;release Keyboard/w;wait 30;move Mouse/delta 0 850;press Keyboard/q;"
+            + string.Concat(Enumerable.Repeat("move Mouse/scroll 0 1;", 40)) + "wait 300;look Player Body;look Floating World Origin");
+        Assert.InRange(Span(looks[1]), 1.95, 2.1);
         Assert.Contains("\n  Tree 1(Clone)", looks[^1]);
     }
 
     [Fact]
     public void CollectingTheHookedPartEndsTheGrapple()
     {
-        // The spawner's balloon placed on the ground is an airship of its own, which taking it destroys.
-        string[] looks = Play("wait 80;press Mouse/leftButton;move Mouse/delta 1200 -500;press Mouse/leftButton;press Keyboard/q;look Player Body;press Mouse/leftButton;look Player Body");
+        // The spawner's Balloon, on an airship that keeps its other parts.
+        string[] looks = Play("wait 80;press Keyboard/q;look Player Body;press Mouse/leftButton;wait 60;look Player Body;look Part Spawner(Clone)");
         Assert.Contains("line [", looks[1]);
         Assert.Contains("Balloon", looks[2]);
         Assert.DoesNotContain("line", looks[2]);
+        Assert.Contains("  Hull", looks[2]);
     }
 }
