@@ -37,6 +37,8 @@ public class GrapplingHook : MonoBehaviour, IRope
 
     float boostCooldownCounter;
 
+    System.Action<ICollectable> onCollectableCollected;
+
     public VertletRope GetRope()
     {
         return rope;
@@ -57,7 +59,7 @@ public class GrapplingHook : MonoBehaviour, IRope
 
         // Collecting the hooked object ends the grapple so the rope does not point at a removed
         // item.
-        PlayerInteract.onCollectableCollected += (ICollectable collectable) =>
+        PlayerInteract.onCollectableCollected += onCollectableCollected = (ICollectable collectable) =>
         {
             if (hookedObject && collectable == hookedObject.GetComponent<ICollectable>())
             {
@@ -72,6 +74,12 @@ public class GrapplingHook : MonoBehaviour, IRope
         enabled = false;
     }
 
+    void OnDestroy()
+    {
+        // The event is static, so the handler is taken off with the player.
+        PlayerInteract.onCollectableCollected -= onCollectableCollected;
+    }
+
     public Vector3 HookPosition
     {
         get
@@ -79,6 +87,8 @@ public class GrapplingHook : MonoBehaviour, IRope
             if (!hookedObject)
             {
                 EndGrapple();
+                // The hooked object is gone, so the hook stays where it was last drawn.
+                return rope.endPosition;
             }
             // Positions are relative to FloatingWorldOrigin, matching the local positions used for
             // the player.
@@ -208,7 +218,10 @@ public class GrapplingHook : MonoBehaviour, IRope
     private void FixedUpdate()
     {
         if (!hookedObject)
-            BreakTether();
+        {
+            EndGrapple();
+            return;
+        }
 
         if (playerInteract.InteractionLockRequests == 0)
         {
@@ -245,6 +258,7 @@ public class GrapplingHook : MonoBehaviour, IRope
                         {
                             // A disabled extractable has released its own rigidbody, so the tether
                             // switches to that body and sets it to interpolate.
+                            attachedRigidbody.interpolation = attachedRigidbodyInterpolateMode;
                             attachedRigidbody = attachedExtractable.rigidbody;
                             attachedRigidbodyInterpolateMode = attachedRigidbody.interpolation;
                             attachedRigidbody.interpolation = RigidbodyInterpolation.Interpolate;

@@ -337,7 +337,7 @@ public class PlayerInteract : MonoBehaviour
 
             // Flip to the left of the crosshair when the title would run past the right edge, and
             // downward or upward when it would leave the top or bottom of the camera rect.
-            if (offset.x + interactionInfoTitleOutline.rectTransform.rect.width - Screen.width > 0f) {
+            if (offset.x + interactionInfoTitleOutline.rectTransform.rect.width - ScreenWidth > 0f) {
                 offset -= new Vector2(interactionInfoTitleOutline.rectTransform.rect.width, 0f);
             }
             if (offset.y + interactionInfoTitleOutline.rectTransform.rect.height + interactionInfoOffset.y - ScreenTop + ScreenBottom > 0f) {
@@ -364,7 +364,7 @@ public class PlayerInteract : MonoBehaviour
                 Vector2 offset = crosshair.anchoredPosition + interactionInfoOffset;
                 offset.y -= ScreenBottom;
 
-                if (offset.x + interactionInfoTitleOutline.rectTransform.rect.width - Screen.width > 0f) {
+                if (offset.x + interactionInfoTitleOutline.rectTransform.rect.width - ScreenWidth > 0f) {
                     offset -= new Vector2(interactionInfoTitleOutline.rectTransform.rect.width, 0f);
                 }
                 if (offset.y + interactionInfoTitleOutline.rectTransform.rect.height + interactionInfoOffset.y - ScreenTop + ScreenBottom > 0f) {
@@ -442,6 +442,7 @@ public class PlayerInteract : MonoBehaviour
     /// </summary>
     void OnInspectedRigidbodyChanged(Rigidbody rigidbody) {
         if (!rigidbody) {
+            ((IVolatileRigidbody) currentInspectable).OnRigidbodyChanged -= OnInspectedRigidbodyChanged;
             currentInspectable.EndInteract(this);
             currentInspectable = null;
         }

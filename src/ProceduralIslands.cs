@@ -159,8 +159,8 @@ public class ProceduralIslands : MonoBehaviour
     }
 
     /// <summary>
-    /// A single bubble pass; it only fully sorts lists that are at most one swap from ascending,
-    /// and the spawn roll depends on ascending order.
+    /// Sorts into ascending spawn chance, which the spawn roll depends on; after each swap it steps
+    /// back, so a smaller entry keeps moving down until it is in order.
     /// </summary>
     private void SortChunkObjects()
     {
@@ -171,6 +171,7 @@ public class ProceduralIslands : MonoBehaviour
                 var i1 = chunkObjects[i];
                 chunkObjects[i] = chunkObjects[i + 1];
                 chunkObjects[i + 1] = i1;
+                i = Mathf.Max(i - 2, -1);
             }
         }
     }

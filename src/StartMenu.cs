@@ -142,7 +142,7 @@ public class StartMenu : MonoBehaviour
                     }
                     if (FloatingWorldOrigin.players[i] != FloatingWorldOrigin.origin)
                     {
-                        Destroy(FloatingWorldOrigin.players[i].gameObject);
+                        Destroy(FloatingWorldOrigin.players[i].parent.gameObject);
                     }
                 }
                 while (InputUser.all.Count > 0)
@@ -338,6 +338,7 @@ public class StartMenu : MonoBehaviour
         {
             if (FloatingWorldOrigin.players[i] != FloatingWorldOrigin.origin)
             {
+                FloatingWorldOrigin.players[i].GetComponent<InputManager>().controls?.Dispose();
                 Destroy(FloatingWorldOrigin.players[i].parent.gameObject);
             }
         }

@@ -35,12 +35,14 @@ public class StartMenuTests
         string output = Host.Run("wait 30", "click Start", "click Play",
             // Escape before anyone joined, then after the keyboard joined, then the back button.
             "click Two Players", "wait 2", "press Keyboard/escape",
-            "click Three Players", "wait 2", "look Two Players Title", "press Keyboard/space", "press Keyboard/escape",
+            "click Three Players", "wait 2", "look Two Players Title", "press Keyboard/space", "press Keyboard/escape", "look Player(Clone)",
             "click Three Players", "wait 2", "press Gamepad1/buttonSouth", "press Keyboard/space", "look Player Select 2 Text", "click Player Select Back",
             "click Three Players", "wait 2", "press Keyboard/space", "press Gamepad1/buttonSouth", "press Gamepad/buttonSouth",
             "wait 150", "look Floating World Origin", "look Player Select");
         Assert.Contains("Sky (", output);
         Assert.Matches(@"Two Players Title \(.*\) inactive", output);
+        // The joined player's whole copy of the prefab is gone, not only its body.
+        Assert.Contains("error: no object named 'Player(Clone)'", output);
         // The keyboard, freed each time, joins again; at the end its panel closes onto its screen.
         Assert.Matches("Player Select 2 Text .*\"Mouse & Keyboard\"", output);
         Assert.Contains("Player Select 1 Text (624.00, 810.00, 0.00) colour (1.00, 1.00, 1.00, 1.00) text \"Mouse & Keyboard\"", output);
