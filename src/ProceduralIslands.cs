@@ -733,19 +733,18 @@ public class ProceduralIslands : MonoBehaviour
     }
 
     /// <summary>
-    /// Shadow tint keeps the hue at a fixed saturation; dark inputs get darker shadows. The second
-    /// out value of RGBToHSV is saturation and the third is value, so here s holds the value, e.g.
+    /// Shadow tint keeps the hue at a fixed saturation; dark inputs get darker shadows, e.g.
     /// value 0.2 gives shadow value 0.14 - 0.06 = 0.08.
     /// </summary>
     public static Color SetColorSV(Color color)
     {
-        Color.RGBToHSV(color, out float h, out float v, out float s);
+        Color.RGBToHSV(color, out float h, out float s, out float v);
         Color result;
-        if (s < shadowColorValueThreshold)
+        if (v < shadowColorValueThreshold)
         {
-            s = (shadowColorValue - (shadowColorValueThreshold - s));
-            if (s < 0) s = 0;
-            result = Color.HSVToRGB(h, shadowColorSaturation, s);
+            v = (shadowColorValue - (shadowColorValueThreshold - v));
+            if (v < 0) v = 0;
+            result = Color.HSVToRGB(h, shadowColorSaturation, v);
         }
         else
         {
