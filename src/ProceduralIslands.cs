@@ -168,9 +168,9 @@ public class ProceduralIslands : MonoBehaviour
         {
             if (i < chunkObjects.Count - 1 && chunkObjects[i].spawnChance > chunkObjects[i+1].spawnChance)
             {
-                var i1 = chunkObjects[i];
+                var chunkObject = chunkObjects[i];
                 chunkObjects[i] = chunkObjects[i + 1];
-                chunkObjects[i + 1] = i1;
+                chunkObjects[i + 1] = chunkObject;
                 i = Mathf.Max(i - 2, -1);
             }
         }
