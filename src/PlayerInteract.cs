@@ -505,7 +505,7 @@ public class PlayerInteract : MonoBehaviour
                 // An inspectable already held by any player, including this one, cannot be taken
                 // again.
                 for (int i = 0; i < FloatingWorldOrigin.playerInteracts.Count; i++) {
-                    if ((IInspectable) FloatingWorldOrigin.playerInteracts[i].currentInspectable == inspectable) {
+                    if (FloatingWorldOrigin.playerInteracts[i].currentInspectable == inspectable) {
                         return;
                     }
                 }

@@ -336,7 +336,7 @@ public class ProceduralIslands : MonoBehaviour
         island.topGameObject = new GameObject("Island " + island.Coordinate.ToString() + " (Top)");
         island.topGameObject.transform.parent = FloatingWorldOrigin.origin;
 
-        if ((Vector2)island.Coordinate == Vector2.zero)
+        if (island.Coordinate == Vector2Int.zero)
         {
             island.topGameObject.transform.localPosition = startingIslandPosition;
         }
