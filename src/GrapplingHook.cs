@@ -226,17 +226,17 @@ public class GrapplingHook : MonoBehaviour, IRope
         if (playerInteract.InteractionLockRequests == 0)
         {
             // One physics step of current velocity, used to predict next position.
-            Vector3 targetVelocity = playerMovement.Rigidbody.velocity * Time.fixedDeltaTime;
-            Vector3 ropePosition = transform.localPosition + targetVelocity;
+            Vector3 stepDisplacement = playerMovement.Rigidbody.velocity * Time.fixedDeltaTime;
+            Vector3 predictedPosition = transform.localPosition + stepDisplacement;
             Vector3 hookPosition = HookPosition;
 
             // Force acts only when the predicted position is beyond rope length; a slack rope
             // pulls nothing.
-            if (Vector3.Distance(ropePosition, hookPosition) > ropeLength)
+            if (Vector3.Distance(predictedPosition, hookPosition) > ropeLength)
             {
                 // Velocity change that puts the predicted position back on the rope-length sphere
                 // around the hook within one step.
-                Vector3 ropeForce = ((ropePosition - hookPosition).normalized * ropeLength + hookPosition - transform.localPosition - targetVelocity) / Time.fixedDeltaTime;
+                Vector3 ropeForce = ((predictedPosition - hookPosition).normalized * ropeLength + hookPosition - transform.localPosition - stepDisplacement) / Time.fixedDeltaTime;
 
                 // Scaled by the hooked body's mass, or by 100 for static surfaces, and an equal
                 // opposite share is applied to a non-kinematic hooked body.
